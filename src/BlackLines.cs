@@ -25,7 +25,7 @@ public class BlackLines : MonoBehaviour {
     /// <summary>
     /// sound plays the panel-open cue as the bars retract.
     /// </summary>
-    public void End(bool sound) {
+    public void End(bool sound = false) {
         animator.SetTrigger("End");
         if(sound) {
             FMODUtils.Play(Sounds.uiPannelOpen);

@@ -135,7 +135,7 @@ public class Camera2D : MonoBehaviour {
 		return VIEWPORT_RECT.Contains(cam.WorldToViewportPoint(tr.position));
 	}
 
-	public void Shake(float duration, float intensity, bool smooth, Vector3? pos = null) {
+	public void Shake(float duration, float intensity, bool smooth = true, Vector3? pos = null) {
 		// Intensity is capped at 4. The position's z is dropped.
 		shakes.Add(new ShakeData(Mathf.Min(MAX_SHAKE_INTENSITY, intensity), duration, smooth, pos.HasValue ? (Vector2?)(Vector2)pos.Value : null));
 	}
@@ -174,7 +174,7 @@ public class Camera2D : MonoBehaviour {
 		public Vector3? position;
 		public float timer;
 
-		public ShakeData(float intensity, float duration, bool smooth, Vector2? position) {
+		public ShakeData(float intensity, float duration, bool smooth, Vector2? position = null) {
 			this.intensity = intensity;
 			this.duration = duration;
 			this.smooth = smooth;

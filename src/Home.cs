@@ -32,7 +32,7 @@ public class Home : MonoBehaviour
 		
 		// The achievements button appears only on Game Center or Google Play Games; other
 		// platforms hide it.
-		if (Social.Active is GameCenter.GameCenterPlatform || Social.Active is GooglePlayGames.PlayGamesPlatform)
+		if (Social.Active is UnityEngine.SocialPlatforms.GameCenter.GameCenterPlatform || Social.Active is GooglePlayGames.PlayGamesPlatform)
 		{
 			gameCenterButton.onClick.AddListener(OnGameCenter);
 		} else {

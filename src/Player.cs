@@ -177,7 +177,7 @@ public class Player : MonoBehaviour
 		}
 		Ninja.instance.Burst();
 		FMODUtils.Play(Sounds.ktPowerNinja, looping: true, base.transform);
-		SoundManager.instance.SetPowerNinjaMix(enter: true);
+		SoundManager.instance.SetPowerNinjaMix(true);
 		allowLastPunch = false;
 		interactivity = false;
 		powerInvincible = true;
@@ -188,7 +188,7 @@ public class Player : MonoBehaviour
 		KingTongueMain.timeScale = 0.05f;
 		yield return new WaitForSeconds(0.005f);
 		Camera2D.instance.sizeSmoothTime = currentSizeSmoothTime;
-		Camera2D.instance.UpdateOverride(activate: true, 0.2f);
+		Camera2D.instance.UpdateOverride(true, 0.2f);
 		FMODUtils.Play(Sounds.ktPowerNinjaLines, looping: false, base.transform);
 		yield return new WaitForSeconds(0.02f);
 		Mob[] mobs = (from mob in GameState.instance.currentMobs
@@ -232,7 +232,7 @@ public class Player : MonoBehaviour
 		r2D.velocity = currentDirection * maxSpeed;
 		container.transform.localScale = Vector3.one;
 		yield return new WaitForSeconds(0.05f);
-		SoundManager.instance.SetPowerNinjaMix(enter: false);
+		SoundManager.instance.SetPowerNinjaMix(false);
 		FMODUtils.Play(Sounds.ktPowerNinjaEnd, looping: false, base.transform);
 		for (int i = 0; i < mobs.Length; i++)
 		{
@@ -250,7 +250,7 @@ public class Player : MonoBehaviour
 		{
 			GameState.instance.ExplodeFires();
 		}
-		Camera2D.instance.UpdateOverride(activate: false);
+		Camera2D.instance.UpdateOverride(false);
 		maxSpeed = currentMaxSpeed;
 		r2D.drag = currentDrag;
 		// Restores the speed measured when the power began, keeping the current direction; this
@@ -302,7 +302,7 @@ public class Player : MonoBehaviour
 	private IEnumerator Paintball()
 	{
 		FMODUtils.Play(Sounds.ktPowerPaintball, looping: false, base.transform);
-		SoundManager.instance.SetPowerPaintballMix(enter: true);
+		SoundManager.instance.SetPowerPaintballMix(true);
 		FlipperStart.instance.Burst();
 		powerInvincible = true;
 		Flipper.instance.Burst();
@@ -332,7 +332,7 @@ public class Player : MonoBehaviour
 		FlipperWarn.instance.Stop();
 		powerInvincible = false;
 		powerRunning = false;
-		SoundManager.instance.SetPowerPaintballMix(enter: false);
+		SoundManager.instance.SetPowerPaintballMix(false);
 	}
 
 	private void ApplyShockwave(Element element)
@@ -350,7 +350,7 @@ public class Player : MonoBehaviour
 	private IEnumerator Love()
 	{
 		powerInvincible = true;
-		SoundManager.instance.SetPowerLoveMix(enter: true);
+		SoundManager.instance.SetPowerLoveMix(true);
 		lovePower = FMODUtils.Play(Sounds.qtPowerLoveIn, looping: true, base.transform);
 		UnityEngine.Object loveParticle = Resources.Load("Particles/love");
 		float timer = 0f;
@@ -381,7 +381,7 @@ public class Player : MonoBehaviour
 		ScreenFlash.instance.Flash();
 		lovePower.stop(STOP_MODE.ALLOWFADEOUT);
 		FMODUtils.Play(Sounds.qtPowerLoveOut, looping: false, base.transform);
-		SoundManager.instance.SetPowerLoveMix(enter: false);
+		SoundManager.instance.SetPowerLoveMix(false);
 		IList<Mob> currentMobs2 = GameState.instance.currentMobs;
 		foreach (Mob mob in currentMobs2)
 		{
@@ -538,7 +538,7 @@ public class Player : MonoBehaviour
 			FMODUtils.Play(Sounds.qtLastPunch, looping: true);
 			break;
 		}
-		SoundManager.instance.SetLastPunchMix(enter: true);
+		SoundManager.instance.SetLastPunchMix(true);
 		endWaveInvincible = true;
 		allowLastPunch = false;
 		shoot.Stop();
