@@ -19,7 +19,7 @@ public class Haapi : MonoBehaviour
 
 	private const string GAME_ID = "16";
 	private const string HAAPI_USERNAME = "HAAPI_USERNAME_PLACEHOLDER";
-	private const string HAAPI_BASE_URL = "https://haapi.service.example/json/Pelnerix/v2/";
+	private static readonly string HAAPI_BASE_URL = Environment.GetEnvironmentVariable("HAAPI_BASE_URL") ?? "https://haapi.service.example/json/Pelnerix/v2/";
 	private const string HAAPI_PASSWORD = "HAAPI_PASSWORD_PLACEHOLDER";
 	private const string CREATE_GHOST = "Account/CreateGhost";
 	private const string SIGN_ON_WITH_GHOST_UID = "Account/SignOnWithGhostUid";

@@ -37,6 +37,15 @@ namespace UnityEngine
 
 		internal static IEnumerable<GameObject> Live() => all.Where(g => !g.destroyed && !g.prefab).ToList();
 
+		/// <summary>The scene's objects in hierarchy order: each root, then its children depth first.</summary>
+		public static IEnumerable<GameObject> Hierarchy()
+		{
+			var list = new List<GameObject>();
+			void Walk(Transform t) { list.Add(t.gameObject); foreach (var c in t.children) Walk(c); }
+			foreach (var root in Live().Where(g => g.transform.parent == null)) Walk(root.transform);
+			return list;
+		}
+
 		internal static Object LoadResource(string path)
 		{
 			if (prefabs.TryGetValue(path, out var o)) return o;
@@ -79,6 +88,8 @@ namespace UnityEngine
 			Time.unscaledTime += Time.unscaledDeltaTime;
 			Time.deltaTimeValue = Time.unscaledDeltaTime * Time.timeScale;
 			Time.time += Time.deltaTimeValue;
+			// A request in flight is answered before the frame goes on, as a fast network would.
+			System.Threading.SpinWait.SpinUntil(() => System.Threading.Volatile.Read(ref pendingAnswers) == 0, 10000);
 			List<Action> answers;
 			lock (later) { answers = later.ToList(); later.Clear(); }
 			foreach (var answer in answers) { try { answer(); } catch (Exception e) { LogError(e); } }

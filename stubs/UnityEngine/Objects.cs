@@ -392,7 +392,7 @@ namespace UnityEngine
 				foreach (var e in list) copy.Add(Deep(e, map));
 				return copy;
 			}
-			if ((t.IsSerializable && t.Assembly != typeof(object).Assembly) || t.Namespace == "UnityEngine.Events" || t.Namespace == "UnityEngine.UI")
+			if ((t.Attributes.HasFlag(TypeAttributes.Serializable) && t.Assembly != typeof(object).Assembly) || t.Namespace == "UnityEngine.Events" || t.Namespace == "UnityEngine.UI")
 			{
 				object copy = Shallow(v);
 				for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)

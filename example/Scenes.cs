@@ -1,0 +1,76 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The game's scenes and prefabs, as the engine's files would hold them.
+/// </summary>
+public static partial class Scenes
+{
+	public static void Register()
+	{
+		Host.RegisterScene("Main", Main);
+		Host.RegisterScene("Credits", Credits);
+		Host.RegisterScene("LevelSelect", LevelSelect);
+		for (int level = 0; level <= 40; level++)
+		{
+			Host.RegisterScene("level" + level, Level);
+		}
+		Host.RegisterPrefab("Prefabs/LoadingScreen", LoadingScreenPrefab);
+		Host.RegisterPrefab("Prefabs/SoundManager", () => Build.Obj("SoundManager", null, 0, 0, typeof(SoundManager)));
+	}
+
+	private static Transform Canvas()
+	{
+		return Build.Ui("Canvas", null, 640, 360).transform;
+	}
+
+	private static void Main()
+	{
+		Build.Obj("KingTongueMain", null, 0, 0, typeof(KingTongueMain));
+		Transform canvas = Canvas();
+		var home = Build.Ui("Home", canvas, 0, 0, typeof(Home)).Get<Home>();
+		home.achievementGoal.localPosition = new Vector3(0, 300, 0);
+		SoundButton(canvas, "musicButton", global::SoundButton.ButtonType.Music, 560, 300);
+		SoundButton(canvas, "sfxButton", global::SoundButton.ButtonType.Sfx, 500, 300);
+	}
+
+	private static void SoundButton(Transform parent, string name, SoundButton.ButtonType type, float x, float y)
+	{
+		Build.Ui(name, parent, x, y, typeof(Image), typeof(Button), typeof(SoundButton)).Get<SoundButton>().type = type;
+	}
+
+	private static void Credits()
+	{
+		Build.Obj("KingTongueMain", null, 0, 0, typeof(KingTongueMain));
+		Build.Ui("Credits", Canvas(), 0, 0, typeof(Credits));
+	}
+
+	private static void LevelSelect()
+	{
+		Build.Obj("KingTongueMain", null, 0, 0, typeof(KingTongueMain));
+		Canvas();
+	}
+
+	private static void Level()
+	{
+		Build.Obj("KingTongueMain", null, 0, 0, typeof(KingTongueMain));
+	}
+
+	/// <summary>
+	/// The persistent loader: three panels whose clips send Complete when shown and when hidden.
+	/// </summary>
+	private static UnityEngine.Object LoadingScreenPrefab()
+	{
+		GameObject root = Build.Ui("LoadingScreen", null, 640, 360, typeof(LoadingScreen));
+		var loader = root.Get<LoadingScreen>();
+		foreach (var panel in new[] { loader.ktLoadingScreen, loader.kbLoadingScreen, loader.levelLoadingScreen })
+		{
+			var clips = new AnimatorController("hidden").When("Display", "display").When("Hide", "hide");
+			clips.State("display", 0.5f, "shown").On(0f, "PlayLoadingPannelClose").On(0.2f, "PlayLoadingPannelKings").On(0.5f, "Complete");
+			clips.State("hide", 0.5f, "hidden").On(0f, "PlayLoadingPannelOpen").On(0.5f, "Complete");
+			Build.Clips(panel.gameObject, clips, true);
+		}
+		return root;
+	}
+}
