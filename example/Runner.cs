@@ -23,6 +23,7 @@ public class Runner
 		if (commands.Count == 0 || !commands[0].StartsWith("scene ", StringComparison.Ordinal))
 		{
 			Host.LoadScene("Main");
+			Host.Frame();
 		}
 		foreach (string command in commands)
 		{
@@ -41,6 +42,7 @@ public class Runner
 		{
 			case "scene":
 				Host.LoadScene(words[1]);
+				Host.Frame();
 				break;
 			case "wait":
 				int frames = (int)Math.Round(float.Parse(words[1], CultureInfo.InvariantCulture) * 60f);

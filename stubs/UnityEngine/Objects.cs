@@ -212,7 +212,7 @@ namespace UnityEngine
 	public class Transform : Component, IEnumerable
 	{
 		internal Transform parentValue;
-		internal readonly List<Transform> children = new List<Transform>();
+		internal List<Transform> children = new List<Transform>();
 		public Vector3 localPosition = Vector3.zero;
 		public Quaternion localRotation = Quaternion.identity;
 		public Vector3 localScale = Vector3.one;
@@ -336,6 +336,7 @@ namespace UnityEngine
 		static GameObject CopyTree(GameObject src, Transform parent, Dictionary<Object, Object> map)
 		{
 			var t = (Transform)Shallow(src.transform);
+			t.children = new List<Transform>();
 			var go = new GameObject(src.name, t) { layer = src.layer, tag = src.tag, activeSelfValue = src.activeSelfValue, prefab = Host.buildingPrefab };
 			Host.all.Add(go);
 			map[src] = go;
@@ -380,6 +381,7 @@ namespace UnityEngine
 			if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
 			Type t = v.GetType();
 			if (t.IsPrimitive || t.IsEnum || v is string || t.IsValueType || v is Delegate) return v;
+			if (t.IsGenericType && (t.GetGenericTypeDefinition() == typeof(Dictionary<,>) || t.GetGenericTypeDefinition() == typeof(HashSet<>))) return Activator.CreateInstance(t, v);
 			if (v is Array a)
 			{
 				var copy = Array.CreateInstance(t.GetElementType(), a.Length);
@@ -392,7 +394,7 @@ namespace UnityEngine
 				foreach (var e in list) copy.Add(Deep(e, map));
 				return copy;
 			}
-			if ((t.Attributes.HasFlag(TypeAttributes.Serializable) && t.Assembly != typeof(object).Assembly) || t.Namespace == "UnityEngine.Events" || t.Namespace == "UnityEngine.UI")
+			if (((t.Attributes & TypeAttributes.Serializable) != 0 && t.Assembly != typeof(object).Assembly) || t.Namespace == "UnityEngine.Events" || t.Namespace == "UnityEngine.UI")
 			{
 				object copy = Shallow(v);
 				for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
