@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -14,8 +15,10 @@ public static partial class Scenes
 		Host.RegisterScene("LevelSelect", LevelSelect);
 		for (int level = 0; level <= 40; level++)
 		{
-			Host.RegisterScene("level" + level, Level);
+			int number = level;
+			Host.RegisterScene("level" + level, () => LevelScene(number, Waves(number), 1500, 90));
 		}
+		RegisterLevelPrefabs();
 		Host.RegisterPrefab("Prefabs/LoadingScreen", LoadingScreenPrefab);
 		Host.RegisterPrefab("Prefabs/SoundManager", () => Build.Obj("SoundManager", null, 0, 0, typeof(SoundManager)));
 	}
@@ -52,11 +55,6 @@ public static partial class Scenes
 		Canvas();
 	}
 
-	private static void Level()
-	{
-		Build.Obj("KingTongueMain", null, 0, 0, typeof(KingTongueMain));
-	}
-
 	/// <summary>
 	/// The persistent loader: three panels whose clips send Complete when shown and when hidden.
 	/// </summary>
@@ -72,5 +70,43 @@ public static partial class Scenes
 			Build.Clips(panel.gameObject, clips, true);
 		}
 		return root;
+	}
+
+	private static readonly string[] mobTypes = { "Bananazooka", "Bananagrenade", "BananaDino", "Bananacopter", "Bananaballon", "Bananapichon", "Banazai", "Superbanana", "Bananabunker" };
+
+	/// <summary>
+	/// The waves of a level. Level 2 is one mob; the tutorial has four waves of the first type;
+	/// from level 3 on, three waves go through the types, so the 40 levels use every one; the
+	/// endless level draws from one wave of each type.
+	/// </summary>
+	private static List<WaveData> Waves(int level)
+	{
+		var waves = new List<WaveData>();
+		if (level == 2)
+		{
+			waves.Add(Wave(mobTypes[0], 1));
+		}
+		else if (level == 1)
+		{
+			for (int i = 1; i <= 4; i++)
+			{
+				waves.Add(Wave(mobTypes[0], i == 1 ? 1 : 2));
+			}
+		}
+		else if (level == 0)
+		{
+			foreach (string type in mobTypes)
+			{
+				waves.Add(Wave(type, 1, mobTypes[0], 1));
+			}
+		}
+		else
+		{
+			for (int i = 0; i < 3; i++)
+			{
+				waves.Add(Wave(mobTypes[(level + i) % mobTypes.Length], 1 + i % 2));
+			}
+		}
+		return waves;
 	}
 }

@@ -233,9 +233,9 @@ public class Score : Resetable
         comboFront.text = string.Empty;
         animator.SetTrigger("Complete");
 
-        // One banana per 10 points, capped at 50. A score of 9 gives n = 0 and makes the next line
-        // divide by zero.
-        var n = Mathf.Min(MAX_BANANA, currentScore / BANANA_VALUE);
+        // One banana per 10 points, capped at 50, and at least one: a score of 9 flies as one
+        // banana worth 9.
+        var n = Mathf.Max(1, Mathf.Min(MAX_BANANA, currentScore / BANANA_VALUE));
         // Score 537: n = 50, each banana is worth 10, and the first also takes the remainder 37,
         // so the values sum to 537.
         var bananaValue = currentScore / n;

@@ -118,7 +118,10 @@ public abstract class WalkingMob : Mob
 		}
 
 		Vector3 playerDelta = Player.instance.transform.position - transform.position;
-		if (firing) {
+		if (isConnected) {
+			// Hooked: the tongue pulls it, it neither walks nor aims.
+			firing = false;
+		} else if (firing) {
 			r2D.velocity = new Vector2(0f, r2D.velocity.y);
 			if (!fired && !Camera2D.instance.IsVisible(transform)) {
 				firing = false;
