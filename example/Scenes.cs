@@ -19,6 +19,7 @@ public static partial class Scenes
 			Host.RegisterScene("level" + level, () => LevelScene(number, Waves(number), 1500, 90));
 		}
 		RegisterLevelPrefabs();
+		RegisterLevelSelectPrefabs();
 		Host.RegisterPrefab("Prefabs/LoadingScreen", LoadingScreenPrefab);
 		Host.RegisterPrefab("Prefabs/SoundManager", () => Build.Obj("SoundManager", null, 0, 0, typeof(SoundManager)));
 	}
@@ -47,12 +48,6 @@ public static partial class Scenes
 	{
 		Build.Obj("KingTongueMain", null, 0, 0, typeof(KingTongueMain));
 		Build.Ui("Credits", Canvas(), 0, 0, typeof(Credits));
-	}
-
-	private static void LevelSelect()
-	{
-		Build.Obj("KingTongueMain", null, 0, 0, typeof(KingTongueMain));
-		Canvas();
 	}
 
 	/// <summary>

@@ -1,0 +1,43 @@
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Xunit;
+
+public class LevelSelectTests
+{
+	/// <summary>A prefs file whose save has the first levels completed, each with the given medals.</summary>
+	public static Play WithLevels(int count, int preferred = 0)
+	{
+		var play = new Play();
+		var levels = Enumerable.Range(1, count).Select(id => new { id, hasScoreMedal = id % 2 == 0, hasTimeMedal = id % 3 == 0, highScore = 100 * id, bestTime = 60 });
+		var save = new { availablePlayers = Enumerable.Range(0, 1 + count / 10).Take(4), levels, isInfiniteLevelAvailable = count >= 40, infiniteLevelPlayed = false, infiniteLevelHighScore = 0, infiniteLevelHighestWave = 0 };
+		File.WriteAllText(play.prefs, JsonConvert.SerializeObject(new { save = JsonConvert.SerializeObject(save), PreferredPlayer = preferred }));
+		return play;
+	}
+
+	[Fact]
+	public void TwelveLevelsOpenTwoWorldsAndTileThirteenStartsIt()
+	{
+		string output = WithLevels(12).Run("scene LevelSelect", "show", "click level13", "wait 2", "show");
+		Assert.Contains("button level11: on", output);
+		Assert.Contains("button level14: off", output);
+		Assert.Contains("scene level13", output);
+	}
+
+	[Fact]
+	public void LockedCharacterIsNeverPreferred()
+	{
+		// Characters 0 and 1 are open: 1 is saved, 2 (locked) is not.
+		Play play = WithLevels(12);
+		string output = play.Run("scene LevelSelect", "click nextKtButton", "click nextKtButton", "wait 1", "key Escape", "wait 2", "prefs");
+		Assert.Contains("pref PreferredPlayer = 1", output);
+	}
+
+	[Fact]
+	public void LockedTileDoesNotLoad()
+	{
+		string output = new Play().Run("scene LevelSelect", "click level5", "wait 2", "show");
+		Assert.Contains("button level5 is disabled", output);
+		Assert.DoesNotContain("scene level5", output);
+	}
+}
