@@ -19,11 +19,11 @@ public static partial class Scenes
 		Mob(typeof(Banazai), true, "ParableFire");
 		Mob(typeof(Superbanana), true, null);
 		Mob(typeof(Bananabunker), false, null);
-		Fire(typeof(ParableFire), 1f);
-		Fire(typeof(HomingFire), 0f);
-		Fire(typeof(Grenade), 2f);
-		Fire(typeof(Sun), 0f);
-		Fire(typeof(Mine), 0f);
+		Fire(typeof(ParableFire), 3f, 24f);
+		Fire(typeof(HomingFire), 0f, 30f);
+		Fire(typeof(Grenade), 3f, 25f);
+		Fire(typeof(Sun), 0f, 30f);
+		Fire(typeof(Mine), 0f, 5f);
 	}
 
 	private static void Mob(Type type, bool flying, string fire)
@@ -87,7 +87,7 @@ public static partial class Scenes
 		}
 	}
 
-	private static void Fire(Type type, float gravity)
+	private static void Fire(Type type, float gravity, float speed)
 	{
 		Host.RegisterPrefab("Fires/" + type.Name, () =>
 		{
@@ -101,8 +101,8 @@ public static partial class Scenes
 			clips.State("boom", 0.5f).On(0.5f, "Kill");
 			Build.Clips(root, clips);
 			var fire = (Fire)root.AddComponent(type);
-			fire.speed = 40f;
-			fire.startSpeed = 30f;
+			fire.speed = speed * 1.25f;
+			fire.startSpeed = speed;
 			return root;
 		});
 	}
