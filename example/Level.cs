@@ -127,7 +127,10 @@ public static partial class Scenes
 	{
 		GameObject camera = Build.Obj("Camera2D", null, 0, 0, typeof(Camera), typeof(Camera2D));
 		camera.tag = "MainCamera";
-		camera.Get<Camera2D>().followMaxSmoothTime = 0.3f;
+		var camera2D = camera.Get<Camera2D>();
+		camera2D.followMaxSmoothTime = 0.3f;
+		camera2D.minZoom = 35f;
+		camera2D.maxZoom = 50f;
 		return camera;
 	}
 

@@ -19,6 +19,11 @@ public static partial class Scenes
 			Host.RegisterScene("level" + level, () => LevelScene(number, Waves(number), 1500, 90));
 		}
 		RegisterLevelPrefabs();
+		// The project's collision matrix: pieces (and a dead player) touch only the map.
+		foreach (string layer in new[] { "Default", "Mob", "Projectile", "Player", "Pieces", "TriggerBumper" })
+		{
+			Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Pieces"), LayerMask.NameToLayer(layer));
+		}
 		RegisterLevelSelectPrefabs();
 		Host.RegisterPrefab("Prefabs/LoadingScreen", LoadingScreenPrefab);
 		Host.RegisterPrefab("Prefabs/SoundManager", () => Build.Obj("SoundManager", null, 0, 0, typeof(SoundManager)));

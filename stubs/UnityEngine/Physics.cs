@@ -217,6 +217,13 @@ namespace UnityEngine
 			float j = -(1 + e) * vn / (ia + ib);
 			if (ia > 0) ra.velocity -= n * (j * ia);
 			if (ib > 0) rb.velocity += n * (j * ib);
+			// Friction along the contact, at most friction times the normal impulse.
+			Vector2 tangent = new Vector2(-n.y, n.x);
+			float vt = Vector2.Dot((rb != null ? rb.velocity : Vector2.zero) - (ra != null ? ra.velocity : Vector2.zero), tangent);
+			float mu = Mathf.Sqrt((a.sharedMaterial?.friction ?? 0.4f) * (b.sharedMaterial?.friction ?? 0.4f));
+			float jt = Mathf.Clamp(-vt / (ia + ib), -mu * j, mu * j);
+			if (ia > 0) ra.velocity -= tangent * (jt * ia);
+			if (ib > 0) rb.velocity += tangent * (jt * ib);
 		}
 
 		/// <summary>True when the shapes overlap; normal points from a to b.</summary>
