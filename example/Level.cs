@@ -227,10 +227,13 @@ public static partial class Scenes
 			medal.gameObject.AddComponent<Shadow>().enabled = false;
 		}
 		Build.Clips(victory.gameObject, Clips("shown"));
+		Build.Clips(victory.gift.gameObject, Clips("idle").When("bounce", "bounce"));
 		var retry = Clips("flash");
 		retry.State("flash", 0.5f, "idle").On(0.5f, "OnEnd");
 		Build.Clips(Build.Ui("Retry", t, 0, 0, typeof(Retry)), retry);
-		Build.Clips(Build.Ui("NewReward", t, 0, 0, typeof(NewReward)), Clips("idle").When("hide", "idle"), true);
+		var reward = Build.Ui("NewReward", t, 0, 0, typeof(NewReward));
+		Build.Clips(reward, Clips("idle").When("hide", "idle"), true);
+		Build.Clips(reward.Get<NewReward>().gift.gameObject, Clips("idle").When("bounce", "bounce"), true);
 		var flash = Clips("flash");
 		flash.State("flash", 0.2f, "idle").On(0.2f, "End");
 		Build.Clips(Build.Ui("ScreenFlash", t, 0, 0, typeof(Image), typeof(ScreenFlash)), flash, true);

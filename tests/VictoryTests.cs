@@ -1,0 +1,60 @@
+using System.IO;
+using Newtonsoft.Json;
+using Xunit;
+
+public class VictoryTests
+{
+	private static readonly string[] clearLevel2 = { "scene level2", "wait 3", "tap Bananazooka(Clone)", "wait 12", "show" };
+
+	[Fact]
+	public void ClearedLevelShowsItsMedalsAndNextLoadsTheNextLevel()
+	{
+		string output = new Play().Run(Script(clearLevel2, "click nextButton", "wait 2", "show"));
+		// First clear and under 01:30: the completed and time medals.
+		Assert.Contains("text medalText: 2/10", output);
+		Assert.Contains("button nextButton: on", output);
+		Assert.Contains("scene level3", output);
+	}
+
+	[Fact]
+	public void TenthMedalShowsTheRewardAndLocksTheButtonsUntilItCloses()
+	{
+		var play = new Play();
+		var levels = new object[]
+		{
+			new { id = 1, hasScoreMedal = true, hasTimeMedal = true, highScore = 2000, bestTime = 20 },
+			new { id = 2, hasScoreMedal = false, hasTimeMedal = false, highScore = 2, bestTime = 200 },
+			new { id = 3, hasScoreMedal = true, hasTimeMedal = true, highScore = 2000, bestTime = 20 },
+			new { id = 4, hasScoreMedal = false, hasTimeMedal = true, highScore = 20, bestTime = 20 }
+		};
+		var save = new { availablePlayers = new[] { 0 }, levels, isInfiniteLevelAvailable = false, infiniteLevelPlayed = false, infiniteLevelHighScore = 0, infiniteLevelHighestWave = 0 };
+		File.WriteAllText(play.prefs, JsonConvert.SerializeObject(new { save = JsonConvert.SerializeObject(save) }));
+		string output = play.Run(Script(clearLevel2, "click nextButton", "tap 100 100", "wait 1", "show", "tap 100 100", "wait 3", "show"));
+		Assert.Contains("button nextButton is disabled", output);
+		Assert.Contains("text text: New attack skin unlocked!", output);
+		Assert.Contains("text highscoreText: Highscore : 3", output);
+		Assert.Contains("text medalText: 10/20", output);
+		Assert.EndsWith("button nextButton: on", output.Substring(0, output.LastIndexOf("button retryButton")).Trim());
+	}
+
+	[Fact]
+	public void MedalAndRewardArithmetic()
+	{
+		Assert.Equal("Illustrations/kt_lastPunch2", Save.GetExtraIllustrationPath(10));
+		Assert.Equal("Illustrations/kt_lastKeke2", Save.GetExtraIllustrationPath(30));
+		Assert.Equal("Illustrations/ht_lastPunch2", Save.GetExtraIllustrationPath(40));
+		Assert.Equal("Illustrations/qt_lastKeke2", Save.GetExtraIllustrationPath(120));
+		Assert.Equal("Illustrations/ht_lastKeke1", Save.GetNewPlayerIllustrationPath(1));
+		Assert.Equal("Illustrations/all_lastKeke1", Save.GetNewPlayerIllustrationPath(4));
+		Assert.Equal("02:05", Victory.GetString(125));
+		Assert.Equal("100:00", Victory.GetString(6000));
+	}
+
+	private static string[] Script(string[] start, params string[] more)
+	{
+		var all = new string[start.Length + more.Length];
+		start.CopyTo(all, 0);
+		more.CopyTo(all, start.Length);
+		return all;
+	}
+}
