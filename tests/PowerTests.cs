@@ -1,0 +1,48 @@
+using System.IO;
+using Newtonsoft.Json;
+using Xunit;
+
+public class PowerTests
+{
+	/// <summary>A save with every character, the given one preferred.</summary>
+	private static Play As(int character)
+	{
+		var play = new Play();
+		var save = new { availablePlayers = new[] { 0, 1, 2, 3 }, levels = new object[0], isInfiniteLevelAvailable = false, infiniteLevelPlayed = false, infiniteLevelHighScore = 0, infiniteLevelHighestWave = 0 };
+		File.WriteAllText(play.prefs, JsonConvert.SerializeObject(new { save = JsonConvert.SerializeObject(save), PreferredPlayer = character }));
+		return play;
+	}
+
+	[Fact]
+	public void FullGaugeShockwavePushesTheNearMob()
+	{
+		// Level 8 starts with one bunker 30 units away; an early press does nothing.
+		string output = As(0).Run("scene level8", "wait 3", "key Space", "wait 11", "show", "key Space", "wait 0.1", "show");
+		Assert.Contains("mob Bananabunker(Clone) 30.0 -17.5", output);
+		Assert.Contains("mob Bananabunker(Clone) 54.6", output);
+	}
+
+	[Fact]
+	public void EarlyPressDoesNothing()
+	{
+		string output = As(0).Run("scene level8", "wait 4", "key Space", "wait 0.1", "show");
+		Assert.Contains("mob Bananabunker(Clone) 30.0 -17.5", output);
+	}
+
+	[Fact]
+	public void NinjaExplodesTheVisibleMobsInSlowMotion()
+	{
+		string output = As(2).Run("scene level8", "wait 14", "key Space", "wait 0.5", "show", "wait 5", "show");
+		Assert.Contains("mob Bananabunker(Clone) 30.0 -17.5", output);
+		Assert.Contains("text current: 3", output);
+	}
+
+	[Fact]
+	public void TwoFingersFireThePowerOnAPhone()
+	{
+		Play play = As(0);
+		play.env["UNITY_PLATFORM"] = "Android";
+		string output = play.Run("scene level8", "wait 14", "touch 2", "wait 0.1", "show");
+		Assert.Contains("mob Bananabunker(Clone) 54.6", output);
+	}
+}
