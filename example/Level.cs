@@ -96,6 +96,19 @@ public static partial class Scenes
 		Portal(level.transform, -50, 25, true);
 		Portal(level.transform, 50, 25, true);
 		Portal(level.transform, 0, 45, true);
+		if (number == 0)
+		{
+			for (int i = 0; i < 3; i++)
+			{
+				GameObject spike = Build.Obj("InfiniteSpike", level.transform, -60 + 60 * i, -19, typeof(BoxCollider2D), typeof(InfiniteSpike));
+				spike.Get<BoxCollider2D>().size = new Vector2(20, 2);
+				spike.Get<BoxCollider2D>().isTrigger = true;
+				var spikeClips = Clips("idle").When("Activate", "armed");
+				spikeClips.State("armed").On(0.1f, "PlaySpikeSound");
+				Build.Clips(spike, spikeClips);
+				Build.Clips(Build.Obj("InfiniteWarning", level.transform, -60 + 60 * i, 0, typeof(InfiniteWarning)), Clips("idle").When("Warn", "warn"));
+			}
+		}
 	}
 
 	private static GameObject Wall(string name, Transform parent, float x, float y, float width, float height)

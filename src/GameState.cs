@@ -609,6 +609,15 @@ public class GameState
 
     private IEnumerator NextWave()
     {
+        // In endless mode each wave cleared warns and arms the next spike of the shuffled order.
+        if (infiniteMode && currentWave <= spikes.Count)
+        {
+            foreach (var warning in warnings)
+            {
+                warning.Warn();
+            }
+            spikes[currentWave - 1].Activate();
+        }
         yield return new WaitForSeconds(0.8f);
         yield return StartCoroutine(CurrentWave.instance.Next());
         // The combo timer restarts at the start of each wave, so the pause between waves does not
