@@ -18,6 +18,15 @@ public static partial class Scenes
 		Host.RegisterPrefab("Prefabs/HUD", Hud);
 		Host.RegisterPrefab("Prefabs/Feedback", () => Animated("Feedback", typeof(Feedback)));
 		Host.RegisterPrefab("Prefabs/Camera2D", CameraPrefab);
+		Host.RegisterPrefab("Prefabs/Tutorial", () =>
+		{
+			var tutorial = Build.Ui("Tutorial", null, 0, 0, typeof(Tutorial)).Get<Tutorial>();
+			tutorial.target.AddComponent<Image>();
+			tutorial.target.AddComponent<Button>();
+			tutorial.release.AddComponent<Text>().text = "Tap to let go";
+			tutorial.power.AddComponent<Text>().text = "Use your power";
+			return tutorial.gameObject;
+		});
 		Host.RegisterPrefab("Prefabs/Shoot", () =>
 		{
 			GameObject shoot = Build.Obj("Shoot", null, 0, 0, typeof(LineRenderer), typeof(Shoot));
