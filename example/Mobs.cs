@@ -21,9 +21,10 @@ public static partial class Scenes
 		Mob(typeof(Bananabunker), false, null);
 		Fire(typeof(ParableFire), 3f, 24f);
 		Fire(typeof(HomingFire), 0f, 30f);
-		Fire(typeof(Grenade), 3f, 25f);
 		Fire(typeof(Sun), 0f, 30f);
-		Fire(typeof(Mine), 0f, 5f);
+		// A grenade bounces until it explodes; a mine's blast reaches past its radar.
+		Fire(typeof(Grenade), 3f, 25f, 1.5f, false);
+		Fire(typeof(Mine), 0f, 5f, 4f);
 	}
 
 	private static void Mob(Type type, bool flying, string fire)
@@ -44,7 +45,8 @@ public static partial class Scenes
 		collider.enabled = false;
 		Build.Obj("sprite", root.transform, 0, 0, typeof(SpriteRenderer));
 		Build.Obj("preview", root.transform, 0, 0, typeof(LineRenderer));
-		GameObject firePoint = Build.Obj("firePlaceHolder", root.transform, 4f, 1f);
+		// The balloon drops its mines; the others fire ahead of them.
+		GameObject firePoint = type == typeof(Bananaballon) ? Build.Obj("firePlaceHolder", root.transform, 0f, -8f) : Build.Obj("firePlaceHolder", root.transform, 4f, 1f);
 
 		var clips = Clips("apparition")
 			.When("Run", "run", "idle").When("Run", "idle", "run", false)
@@ -87,7 +89,7 @@ public static partial class Scenes
 		}
 	}
 
-	private static void Fire(Type type, float gravity, float speed)
+	private static void Fire(Type type, float gravity, float speed, float radius = 1f, bool trigger = true)
 	{
 		Host.RegisterPrefab("Fires/" + type.Name, () =>
 		{
@@ -95,14 +97,18 @@ public static partial class Scenes
 			root.layer = LayerMask.NameToLayer("Projectile");
 			root.Get<Rigidbody2D>().gravityScale = gravity;
 			var collider = root.Get<CircleCollider2D>();
-			collider.radius = 1f;
-			collider.isTrigger = true;
+			collider.radius = radius;
+			collider.isTrigger = trigger;
 			var clips = Clips("flying").When("Boom", "boom").When("warning", "warning", "flying");
 			clips.State("boom", 0.5f).On(0.5f, "Kill");
 			Build.Clips(root, clips);
 			var fire = (Fire)root.AddComponent(type);
 			fire.speed = speed * 1.25f;
 			fire.startSpeed = speed;
+			if (fire is Mine mine)
+			{
+				mine.radarSize = 6f;
+			}
 			return root;
 		});
 	}

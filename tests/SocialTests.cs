@@ -36,3 +36,17 @@ public class SocialTests
 		Assert.Throws<InvalidOperationException>(() => Leaderboards.GetByName("score.41"));
 	}
 }
+
+public class RankTests
+{
+	[Fact]
+	public void EndlessPanelShowsTheRanksOnceSignedIn()
+	{
+		Play play = EndlessTests.Open(5000, 5, "levels.submit.score", "[0]");
+		play.env["UNITY_PLATFORM"] = "Android";
+		string output = play.Run("scene LevelSelect", "wait 1", "show");
+		Assert.Contains("[Social] score 5000 to LEADERBOARD_ID_SCORE_0", output);
+		Assert.Contains("text rank: #3", output);
+		Assert.Contains("text friendsRank: #2 (#1: Ana)", output);
+	}
+}

@@ -1,0 +1,54 @@
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Xunit;
+
+public class EndlessTests
+{
+	/// <summary>All 40 levels cleared, endless mode open, with the given record (none when wave is 0).</summary>
+	public static Play Open(int highscore, int wave, string extraKey = null, string extraValue = null)
+	{
+		var play = new Play();
+		var levels = Enumerable.Range(1, 40).Select(id => new { id, hasScoreMedal = false, hasTimeMedal = false, highScore = 10, bestTime = 10 });
+		var save = new { availablePlayers = new[] { 0, 1, 2, 3 }, levels, isInfiniteLevelAvailable = true, infiniteLevelPlayed = wave > 0, infiniteLevelHighScore = highscore, infiniteLevelHighestWave = wave };
+		var prefs = new System.Collections.Generic.Dictionary<string, string> { { "save", JsonConvert.SerializeObject(save) } };
+		if (extraKey != null)
+		{
+			prefs[extraKey] = extraValue;
+		}
+		File.WriteAllText(play.prefs, JsonConvert.SerializeObject(prefs));
+		// With this seed the first wave's kamikaze reaches the player within half a minute.
+		play.env["UNITY_SEED"] = "6";
+		return play;
+	}
+
+	[Fact]
+	public void DeathSavesTheScoreAndWaveAndShowsThem()
+	{
+		Play play = Open(0, 0);
+		string output = play.Run("scene LevelSelect", "click endlessButton", "wait 36", "show", "prefs");
+		Assert.Contains("text timeOrWaveTitleText: Wave :", output);
+		Assert.Contains("text timeOrWaveText: 1", output);
+		Assert.Contains("\"infiniteLevelPlayed\":true,\"infiniteLevelHighScore\":0,\"infiniteLevelHighestWave\":1}", output);
+		Assert.DoesNotContain("button nextButton: on", output);
+	}
+
+	[Fact]
+	public void RecordIsKeptAndShownWhenNotBeaten()
+	{
+		string output = Open(100, 5).Run("scene level0", "wait 34", "show", "prefs");
+		Assert.Contains("text highscoreInfiniteText: Highscore : 100", output);
+		Assert.Contains("text highestWaveText: Highest Wave : 5", output);
+		Assert.Contains("\"infiniteLevelHighScore\":100,\"infiniteLevelHighestWave\":5}", output);
+	}
+
+	[Fact]
+	public void EndlessPanelShowsTheRecordAndIsLockedBeforeLevel40()
+	{
+		string open = Open(100, 5).Run("scene LevelSelect", "show");
+		Assert.Contains("text score: 100", open);
+		Assert.Contains("text wave: 5", open);
+		string locked = LevelSelectTests.WithLevels(39).Run("scene LevelSelect", "click endlessButton", "wait 2", "show");
+		Assert.DoesNotContain("scene level0", locked);
+	}
+}
