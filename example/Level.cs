@@ -102,8 +102,8 @@ public static partial class Scenes
 		Portal(level.transform, 60, -14, false);
 		Portal(level.transform, -30, -14, false);
 		Portal(level.transform, 30, -14, false);
-		Portal(level.transform, -50, 25, true);
-		Portal(level.transform, 50, 25, true);
+		Portal(level.transform, -50, 0, true);
+		Portal(level.transform, 50, 0, true);
 		Portal(level.transform, 0, 45, true);
 		if (number == 0)
 		{

@@ -23,8 +23,8 @@ public static partial class Scenes
 		Fire(typeof(HomingFire), 0f, 30f);
 		Fire(typeof(Sun), 0f, 30f);
 		// A grenade bounces until it explodes; a mine's blast reaches past its radar.
-		Fire(typeof(Grenade), 3f, 25f, 1.5f, false);
-		Fire(typeof(Mine), 0f, 5f, 4f);
+		Fire(typeof(Grenade), 3f, 32f, 4f, false);
+		Fire(typeof(Mine), 0f, 10f, 4f);
 	}
 
 	private static void Mob(Type type, bool flying, string fire)

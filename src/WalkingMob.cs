@@ -142,7 +142,7 @@ public abstract class WalkingMob : Mob
 					animator.SetBool("Run", false);
 					stateTimer = pauseTime;
 				}
-			} else if (currentState == State.Moving && Mathf.Approximately(previousVelocity.x, 0f) && Mathf.Approximately(r2D.velocity.x, 0f) && stateTimer < walkTime - 0.1f) {
+			} else if (currentState == State.Moving && Mathf.Abs(r2D.velocity.x) < 0.1f && stateTimer < walkTime - 0.1f) {
 				// Stopped while walking: a wall is in the way, so it turns round.
 				lookingRight = !lookingRight;
 			}
