@@ -32,10 +32,9 @@ public class AnalyticsTests
 	[Fact]
 	public void EventsGoInBatchesOfTwoHundred()
 	{
-		var play = new Play();
 		var kpis = Enumerable.Range(0, 250).Select(i => new { evt = 11, data = "\"n\":" + i, date = "2026-12-01T10:00:00+00:00" });
 		var sessions = new[] { new { newSignOn = true, accountSessionId = (string)null, gameSessionId = (string)null, kpis, date = "2026-12-01T10:00:00+00:00" } };
-		File.WriteAllText(play.prefs, JsonConvert.SerializeObject(new { sessions = JsonConvert.SerializeObject(sessions) }));
+		Play play = new Play().With(new { sessions = JsonConvert.SerializeObject(sessions) });
 		string output = play.Run("wait 2");
 		Assert.Contains("[Haapi] Sending 200 event(s)", output);
 		Assert.Contains("[Haapi] Sending 50 event(s)", output);

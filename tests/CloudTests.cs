@@ -5,17 +5,16 @@ using Xunit;
 
 public class CloudTests
 {
-	private static string SaveJson(int[] characters, int levelCount, int level2Score, bool level3TimeMedal)
+	/// <summary>Levels 1 to count; level 2 with the given score, level 3 with or without its time medal.</summary>
+	private static string SaveJson(int[] characters, int count, int level2Score, bool level3TimeMedal)
 	{
-		var levels = Enumerable.Range(1, levelCount).Select(id => new { id, hasScoreMedal = false, hasTimeMedal = id == 3 && level3TimeMedal, highScore = id == 2 ? level2Score : 5, bestTime = 50 });
-		return JsonConvert.SerializeObject(new { availablePlayers = characters, levels, isInfiniteLevelAvailable = false, infiniteLevelPlayed = false, infiniteLevelHighScore = 0, infiniteLevelHighestWave = 0 });
+		return Play.Save(characters, Enumerable.Range(1, count).Select(id => Play.Level(id, false, id == 3 && level3TimeMedal, id == 2 ? level2Score : 5, 50)));
 	}
 
 	private static Play OnPhone(string platform, object cloud)
 	{
-		var play = new Play();
+		Play play = new Play().With(new { save = SaveJson(new[] { 0 }, 3, 10, true), gameUid = "localuid01" });
 		play.env["UNITY_PLATFORM"] = platform;
-		File.WriteAllText(play.prefs, JsonConvert.SerializeObject(new { save = SaveJson(new[] { 0 }, 3, 10, true), gameUid = "localuid01" }));
 		string cloudFile = play.prefs + ".cloud";
 		File.WriteAllText(cloudFile, JsonConvert.SerializeObject(cloud));
 		play.env["CLOUD_SAVE"] = cloudFile;

@@ -1,22 +1,14 @@
-using System.IO;
+using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json;
 using Xunit;
 
 public class EndlessTests
 {
 	/// <summary>All 40 levels cleared, endless mode open, with the given record (none when wave is 0).</summary>
-	public static Play Open(int highscore, int wave, string extraKey = null, string extraValue = null)
+	public static Play Open(int highscore, int wave, string submitScores = null)
 	{
-		var play = new Play();
-		var levels = Enumerable.Range(1, 40).Select(id => new { id, hasScoreMedal = false, hasTimeMedal = false, highScore = 10, bestTime = 10 });
-		var save = new { availablePlayers = new[] { 0, 1, 2, 3 }, levels, isInfiniteLevelAvailable = true, infiniteLevelPlayed = wave > 0, infiniteLevelHighScore = highscore, infiniteLevelHighestWave = wave };
-		var prefs = new System.Collections.Generic.Dictionary<string, string> { { "save", JsonConvert.SerializeObject(save) } };
-		if (extraKey != null)
-		{
-			prefs[extraKey] = extraValue;
-		}
-		File.WriteAllText(play.prefs, JsonConvert.SerializeObject(prefs));
+		string save = Play.Save(new[] { 0, 1, 2, 3 }, Enumerable.Range(1, 40).Select(id => Play.Level(id)), true, highscore, wave);
+		Play play = submitScores == null ? new Play().With(new { save }) : new Play().With(new Dictionary<string, string> { { "save", save }, { "levels.submit.score", submitScores } });
 		// With this seed the first wave's kamikaze reaches the player within half a minute.
 		play.env["UNITY_SEED"] = "6";
 		return play;

@@ -1,6 +1,4 @@
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json;
 using Xunit;
 
 public class LevelSelectTests
@@ -8,11 +6,9 @@ public class LevelSelectTests
 	/// <summary>A prefs file whose save has the first levels completed, each with the given medals.</summary>
 	public static Play WithLevels(int count, int preferred = 0)
 	{
-		var play = new Play();
-		var levels = Enumerable.Range(1, count).Select(id => new { id, hasScoreMedal = id % 2 == 0, hasTimeMedal = id % 3 == 0, highScore = 100 * id, bestTime = 60 });
-		var save = new { availablePlayers = Enumerable.Range(0, 1 + count / 10).Take(4), levels, isInfiniteLevelAvailable = count >= 40, infiniteLevelPlayed = false, infiniteLevelHighScore = 0, infiniteLevelHighestWave = 0 };
-		File.WriteAllText(play.prefs, JsonConvert.SerializeObject(new { save = JsonConvert.SerializeObject(save), PreferredPlayer = preferred }));
-		return play;
+		var levels = Enumerable.Range(1, count).Select(id => Play.Level(id, id % 2 == 0, id % 3 == 0, 100 * id, 60));
+		int[] characters = Enumerable.Range(0, 1 + count / 10).Take(4).ToArray();
+		return new Play().With(new { save = Play.Save(characters, levels, count >= 40), PreferredPlayer = preferred });
 	}
 
 	[Fact]

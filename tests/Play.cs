@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using Newtonsoft.Json;
 
 /// <summary>
 /// Runs the host example on a script in its own process, as `dotnet run --project example`
@@ -11,6 +12,25 @@ public class Play
 {
 	public readonly string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
 	public readonly Dictionary<string, string> env = new Dictionary<string, string>();
+
+	/// <summary>Starts the prefs file with these keys and values.</summary>
+	public Play With(object prefs)
+	{
+		File.WriteAllText(this.prefs, JsonConvert.SerializeObject(prefs));
+		return this;
+	}
+
+	/// <summary>A completed level of a save.</summary>
+	public static object Level(int id, bool scoreMedal = false, bool timeMedal = false, int highScore = 10, int bestTime = 10)
+	{
+		return new { id, hasScoreMedal = scoreMedal, hasTimeMedal = timeMedal, highScore, bestTime };
+	}
+
+	/// <summary>A save as the game writes it under the key save.</summary>
+	public static string Save(int[] characters, IEnumerable<object> levels, bool endless = false, int highscore = 0, int wave = 0)
+	{
+		return JsonConvert.SerializeObject(new { availablePlayers = characters, levels, isInfiniteLevelAvailable = endless, infiniteLevelPlayed = wave > 0, infiniteLevelHighScore = highscore, infiniteLevelHighestWave = wave });
+	}
 
 	public string Run(params string[] script)
 	{

@@ -1,5 +1,3 @@
-using System.IO;
-using Newtonsoft.Json;
 using Xunit;
 
 public class PowerTests
@@ -7,10 +5,7 @@ public class PowerTests
 	/// <summary>A save with every character, the given one preferred.</summary>
 	private static Play As(int character)
 	{
-		var play = new Play();
-		var save = new { availablePlayers = new[] { 0, 1, 2, 3 }, levels = new object[0], isInfiniteLevelAvailable = false, infiniteLevelPlayed = false, infiniteLevelHighScore = 0, infiniteLevelHighestWave = 0 };
-		File.WriteAllText(play.prefs, JsonConvert.SerializeObject(new { save = JsonConvert.SerializeObject(save), PreferredPlayer = character }));
-		return play;
+		return new Play().With(new { save = Play.Save(new[] { 0, 1, 2, 3 }, new object[0]), PreferredPlayer = character });
 	}
 
 	[Fact]

@@ -1,14 +1,11 @@
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json;
 using Xunit;
 
 public class SaveTests
 {
-	private static void WriteSave(Play play, int[] characters, params object[] levels)
+	private static Play WithSave(params object[] levels)
 	{
-		var save = new { availablePlayers = characters, levels, isInfiniteLevelAvailable = false, infiniteLevelPlayed = false, infiniteLevelHighScore = 0, infiniteLevelHighestWave = 0 };
-		File.WriteAllText(play.prefs, JsonConvert.SerializeObject(new { save = JsonConvert.SerializeObject(save) }));
+		return new Play().With(new { save = Play.Save(new[] { 0 }, levels) });
 	}
 
 	[Fact]
@@ -26,8 +23,7 @@ public class SaveTests
 	[Fact]
 	public void MissingCharactersAreRepairedOnStart()
 	{
-		var play = new Play();
-		WriteSave(play, new[] { 0 }, Enumerable.Range(1, 20).Select(id => (object)new { id, hasScoreMedal = false, hasTimeMedal = false, highScore = 10, bestTime = 10 }).ToArray());
+		Play play = WithSave(Enumerable.Range(1, 20).Select(id => Play.Level(id)).ToArray());
 		string output = play.Run("prefs");
 		Assert.Contains("pref save = {\"availablePlayers\":[0,1,2],", output);
 		Assert.Contains("completeWorld2", output.Replace("\"id\":2,", "completeWorld2"));
@@ -36,8 +32,7 @@ public class SaveTests
 	[Fact]
 	public void ReplayThatImprovesNothingWritesNothing()
 	{
-		var play = new Play();
-		WriteSave(play, new[] { 0 }, new { id = 1, hasScoreMedal = false, hasTimeMedal = false, highScore = 10, bestTime = 10 }, new { id = 2, hasScoreMedal = false, hasTimeMedal = true, highScore = 100, bestTime = 0 });
+		Play play = WithSave(Play.Level(1), Play.Level(2, false, true, 100, 0));
 		string output = play.Run("scene level2", "wait 3", "tap Bananazooka(Clone)", "wait 12", "show", "prefs");
 		Assert.Contains("text highscoreText: Highscore : 100", output);
 		Assert.Contains("\"highScore\":100,\"bestTime\":0}", output);
@@ -47,8 +42,7 @@ public class SaveTests
 	[Fact]
 	public void BetterReplayKeepsTheBestOfBoth()
 	{
-		var play = new Play();
-		WriteSave(play, new[] { 0 }, new { id = 2, hasScoreMedal = true, hasTimeMedal = false, highScore = 1, bestTime = 500 });
+		Play play = WithSave(Play.Level(2, true, false, 1, 500));
 		string output = play.Run("scene level2", "wait 3", "tap Bananazooka(Clone)", "wait 12", "prefs");
 		Assert.Contains("{\"id\":2,\"hasScoreMedal\":true,\"hasTimeMedal\":true,\"highScore\":3,\"bestTime\":1}", output);
 	}

@@ -42,7 +42,7 @@ public class RankTests
 	[Fact]
 	public void EndlessPanelShowsTheRanksOnceSignedIn()
 	{
-		Play play = EndlessTests.Open(5000, 5, "levels.submit.score", "[0]");
+		Play play = EndlessTests.Open(5000, 5, "[0]");
 		play.env["UNITY_PLATFORM"] = "Android";
 		string output = play.Run("scene LevelSelect", "wait 1", "show");
 		Assert.Contains("[Social] score 5000 to LEADERBOARD_ID_SCORE_0", output);

@@ -1,5 +1,3 @@
-using System.IO;
-using Newtonsoft.Json;
 using Xunit;
 
 public class VictoryTests
@@ -19,16 +17,9 @@ public class VictoryTests
 	[Fact]
 	public void TenthMedalShowsTheRewardAndLocksTheButtonsUntilItCloses()
 	{
-		var play = new Play();
-		var levels = new object[]
-		{
-			new { id = 1, hasScoreMedal = true, hasTimeMedal = true, highScore = 2000, bestTime = 20 },
-			new { id = 2, hasScoreMedal = false, hasTimeMedal = false, highScore = 2, bestTime = 200 },
-			new { id = 3, hasScoreMedal = true, hasTimeMedal = true, highScore = 2000, bestTime = 20 },
-			new { id = 4, hasScoreMedal = false, hasTimeMedal = true, highScore = 20, bestTime = 20 }
-		};
-		var save = new { availablePlayers = new[] { 0 }, levels, isInfiniteLevelAvailable = false, infiniteLevelPlayed = false, infiniteLevelHighScore = 0, infiniteLevelHighestWave = 0 };
-		File.WriteAllText(play.prefs, JsonConvert.SerializeObject(new { save = JsonConvert.SerializeObject(save) }));
+		// Nine medals: a tenth brings the reward.
+		var levels = new[] { Play.Level(1, true, true), Play.Level(2, false, false, 2, 200), Play.Level(3, true, true), Play.Level(4, false, true) };
+		Play play = new Play().With(new { save = Play.Save(new[] { 0 }, levels) });
 		string output = play.Run(Script(clearLevel2, "click nextButton", "tap 100 100", "wait 1", "show", "tap 100 100", "wait 3", "show"));
 		Assert.Contains("button nextButton is disabled", output);
 		Assert.Contains("text text: New attack skin unlocked!", output);
