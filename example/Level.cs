@@ -98,6 +98,15 @@ public static partial class Scenes
 		Wall("WallLeft", level.transform, -98, 23, 4, 94);
 		Wall("WallRight", level.transform, 98, 23, 4, 94);
 		Build.Obj("HookPoint", level.transform, 0, 40);
+		Build.Obj("Background", level.transform, 0, 20, typeof(SpriteRenderer), typeof(Parallax)).Get<Parallax>().distance = 0.5f;
+		if (number % 5 == 0)
+		{
+			// A platform in the middle that bounces what lands on it.
+			GameObject bumper = Wall("Bumper", level.transform, 0, 5, 2, 12);
+			bumper.transform.localRotation = Quaternion.Euler(0, 0, 90);
+			bumper.AddComponent<Bumper>().intensity = 60f;
+			Build.Clips(bumper, Clips("idle").When("bump", "bump"));
+		}
 		Portal(level.transform, -60, -14, false);
 		Portal(level.transform, 60, -14, false);
 		Portal(level.transform, -30, -14, false);

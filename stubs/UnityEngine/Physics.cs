@@ -74,7 +74,17 @@ namespace UnityEngine
 	public class BoxCollider2D : Collider2D
 	{
 		public Vector2 size = Vector2.one;
-		internal override Vector2 halfExtents { get { var s = transform.lossyScale; return new Vector2(size.x * Mathf.Abs(s.x) / 2, size.y * Mathf.Abs(s.y) / 2); } }
+		/// <summary>Half the box's bounds: exact for a box turned by a multiple of 90 degrees.</summary>
+		internal override Vector2 halfExtents
+		{
+			get
+			{
+				var s = transform.lossyScale;
+				float hx = size.x * Mathf.Abs(s.x) / 2, hy = size.y * Mathf.Abs(s.y) / 2, a = transform.rotation.eulerAngles.z * Mathf.Deg2Rad;
+				float c = Mathf.Abs(Mathf.Cos(a)), n = Mathf.Abs(Mathf.Sin(a));
+				return new Vector2(c * hx + n * hy, n * hx + c * hy);
+			}
+		}
 	}
 
 	public struct ContactPoint2D
