@@ -75,14 +75,15 @@ public static partial class Scenes
 	private static readonly string[] mobTypes = { "Bananazooka", "Bananagrenade", "BananaDino", "Bananacopter", "Bananaballon", "Bananapichon", "Banazai", "Superbanana", "Bananabunker" };
 
 	/// <summary>
-	/// The waves of a level. Level 2 is one mob; the tutorial has four waves of the first type;
+	/// The waves of a level. Level 2 and the last level of each world are one mob; the tutorial
+	/// has four waves of the first type;
 	/// from level 3 on, three waves go through the types, so the 40 levels use every one; the
 	/// endless level draws from one wave of each type.
 	/// </summary>
 	private static List<WaveData> Waves(int level)
 	{
 		var waves = new List<WaveData>();
-		if (level == 2)
+		if (level == 2 || level % 10 == 0 && level > 0)
 		{
 			waves.Add(Wave(mobTypes[0], 1));
 		}
