@@ -32,4 +32,12 @@ public class FailureTests
 		Assert.Equal(timers[0], timers[1]);
 		Assert.NotEqual(timers[1], timers[2]);
 	}
+
+	[Fact]
+	public void PauseMenuRetriesAndLeaves()
+	{
+		string output = new Play().Run("scene level2", "wait 5", "key Escape", "click retryButton", "wait 4", "show", "key Escape", "click levelsButton", "wait 3", "show");
+		Assert.Equal("00:03", Timers(output)[0]);
+		Assert.Contains("scene LevelSelect", output);
+	}
 }
