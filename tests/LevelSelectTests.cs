@@ -36,4 +36,14 @@ public class LevelSelectTests
 		Assert.Contains("button level5 is disabled", output);
 		Assert.DoesNotContain("scene level5", output);
 	}
+
+	[Fact]
+	public void WorldButtonsScrollToOpenWorldsOnly()
+	{
+		string output = WithLevels(12).Run("scene LevelSelect", "click button1", "wait 1", "show", "click button3", "wait 1", "show");
+		string[] shows = output.Split("scene LevelSelect");
+		Assert.Contains("button level1: on", shows[1]);
+		Assert.DoesNotContain("button level11:", shows[1]);
+		Assert.Contains("button level1: on", shows[2]);
+	}
 }
