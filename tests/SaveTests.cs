@@ -46,4 +46,13 @@ public class SaveTests
 		string output = play.Run("scene level2", "wait 3", "tap Bananazooka(Clone)", "wait 12", "prefs");
 		Assert.Contains("{\"id\":2,\"hasScoreMedal\":true,\"hasTimeMedal\":true,\"highScore\":3,\"bestTime\":1}", output);
 	}
+
+	[Theory]
+	[InlineData(12, "scene level13")]
+	[InlineData(40, "scene level0")]
+	public void PlayGoesToTheNextLevel(int completed, string scene)
+	{
+		string output = LevelSelectTests.WithLevels(completed).Run("click playButton", "wait 3", "show");
+		Assert.Contains(scene, output);
+	}
 }
