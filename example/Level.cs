@@ -236,8 +236,20 @@ public static partial class Scenes
 		score.total.gameObject.AddComponent<Animator>();
 		score.comboMask.rectTransform.sizeDelta = new Vector2(100, 40);
 		Build.Clips(Build.Ui("Timer", t, -500, 320, typeof(Timer)), Clips("idle"));
+		// The pause menu slides in over the HUD: all but the pause button stand in its menu.
 		var pause = Build.Ui("Pause", t, 0, 0, typeof(Pause));
-		Build.Clips(pause, Clips("idle").When("Pause", "idle"), true);
+		Transform menu = Build.Ui("menu", pause.transform).transform;
+		foreach (Transform part in pause.transform)
+		{
+			if (part != menu && part.gameObject.name != "pauseButton")
+			{
+				part.SetParent(menu, false);
+			}
+		}
+		var pauseClips = Clips("idle").When("Pause", "paused", "idle").When("Pause", "idle", "paused");
+		pauseClips.State("idle").Shows("menu", false);
+		pauseClips.State("paused").Shows("menu");
+		Build.Clips(pause, pauseClips, true);
 		Build.Clips(Build.Ui("PowerFeedback", t, 500, -300, typeof(PowerFeedback)), Clips("idle").When("Available", "available").When("Activation", "idle"), true);
 		var mobsLeft = Build.Ui("MobsLeft", t, 0, 0, typeof(MobsLeft)).Get<MobsLeft>();
 		foreach (var arrow in new[] { mobsLeft.left, mobsLeft.right, mobsLeft.top, mobsLeft.bottom })

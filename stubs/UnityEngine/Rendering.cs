@@ -112,15 +112,20 @@ namespace UnityEngine
 		public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(new Vector3(s.x / Screen.width, s.y / Screen.height, s.z));
 	}
 
-	/// <summary>One state of a clip table: its length, the events it sends and the state after it.</summary>
+	/// <summary>
+	/// One state of a clip table: its length, the events it sends, the state after it, and the
+	/// children it shows or hides, as a clip's active curves do.
+	/// </summary>
 	public class AnimatorState
 	{
 		public string name;
 		public float length;
 		public string next;
 		public List<(float time, string message)> events = new List<(float, string)>();
+		public readonly Dictionary<string, bool> active = new Dictionary<string, bool>();
 		public AnimatorState(string name, float length = 0f, string next = null) { this.name = name; this.length = length; this.next = next; }
 		public AnimatorState On(float time, string message) { events.Add((time, message)); return this; }
+		public AnimatorState Shows(string child, bool value = true) { active[child] = value; return this; }
 	}
 
 	/// <summary>
@@ -175,7 +180,15 @@ namespace UnityEngine
 			floats.Clear();
 			Enter(controller?.entry);
 		}
-		void Enter(string s) { state = s; stateTime = 0; nextEvent = 0; }
+		void Enter(string s)
+		{
+			state = s;
+			stateTime = 0;
+			nextEvent = 0;
+			if (s == null || !controller.states.TryGetValue(s, out var clip)) return;
+			foreach (var child in clip.active)
+				transform.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.gameObject.name == child.Key)?.gameObject.SetActive(child.Value);
+		}
 
 		public void SetTrigger(string name) { triggers.Add(name); Transitions(); }
 		public void ResetTrigger(string name) { triggers.Remove(name); }
