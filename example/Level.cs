@@ -16,7 +16,12 @@ public static partial class Scenes
 	private static void RegisterLevelPrefabs()
 	{
 		Host.RegisterPrefab("Prefabs/HUD", Hud);
-		Host.RegisterPrefab("Prefabs/Feedback", () => Animated("Feedback", typeof(Feedback)));
+		Host.RegisterPrefab("Prefabs/Feedback", () =>
+		{
+			GameObject feedback = Build.Obj("Feedback", null, 0, 0, typeof(Feedback));
+			Build.Clips(feedback, Clips("idle").When("Trigger", "shown"));
+			return feedback;
+		});
 		Host.RegisterPrefab("Prefabs/Camera2D", CameraPrefab);
 		Host.RegisterPrefab("Prefabs/Tutorial", () =>
 		{
@@ -69,13 +74,6 @@ public static partial class Scenes
 	private static void Particle(string name, Type effect)
 	{
 		Host.RegisterPrefab("Particles/" + name, () => effect == null ? Build.Obj(name, null, 0, 0, typeof(ParticleSystem)) : Build.Obj(name, null, 0, 0, typeof(ParticleSystem), effect));
-	}
-
-	private static GameObject Animated(string name, params Type[] components)
-	{
-		GameObject go = Build.Obj(name, null, 0, 0, components);
-		Build.Clips(go, Clips("idle").When("Trigger", "shown"));
-		return go;
 	}
 
 	/// <summary>

@@ -33,7 +33,6 @@ namespace UnityEngine
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
 		public static void RegisterPrefab(string path, Func<Object> build) { prefabBuilders[path] = build; prefabs.Remove(path); }
-		public static bool HasScene(string name) => scenes.ContainsKey(name);
 
 		internal static IEnumerable<GameObject> Live() => all.Where(g => !g.destroyed && !g.prefab).ToList();
 
@@ -284,7 +283,7 @@ namespace UnityEngine
 				}
 				object y = top.Current;
 				if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
-				if (y is WaitForSeconds ws) ws.until = (ws.realtime ? Time.unscaledTime : Time.time) + ws.seconds;
+				if (y is WaitForSeconds ws) ws.until = Time.time + ws.seconds;
 				co.waiting = y;
 				co.frame = Time.frameCount;
 				return;
@@ -310,14 +309,8 @@ namespace UnityEngine
 	{
 		internal readonly float seconds;
 		internal float until;
-		internal bool realtime;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
-		internal override bool Ready => (realtime ? Time.unscaledTime : Time.time) >= until;
-	}
-
-	public class WaitForSecondsRealtime : WaitForSeconds
-	{
-		public WaitForSecondsRealtime(float seconds) : base(seconds) { realtime = true; }
+		internal override bool Ready => Time.time >= until;
 	}
 
 	public class AsyncOperation : YieldInstruction

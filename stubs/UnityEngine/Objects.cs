@@ -204,9 +204,6 @@ namespace UnityEngine
 			foreach (var co in coroutines) co.done = true;
 			coroutines.Clear();
 		}
-		public void Invoke(string method, float time) => StartCoroutine(InvokeLater(method, time));
-		IEnumerator InvokeLater(string method, float time) { yield return new WaitForSeconds(time); Host.Send(this, method); }
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class Transform : Component, IEnumerable

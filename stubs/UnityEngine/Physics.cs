@@ -121,7 +121,6 @@ namespace UnityEngine
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Map", "Mob", "Projectile", "Player", "Pieces", "TriggerBumper" };
 		public static int NameToLayer(string name) => Array.IndexOf(names, name);
 		public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] : "";
-		public static int GetMask(params string[] layers) => layers.Aggregate(0, (m, l) => m | 1 << NameToLayer(l));
 	}
 
 	public static class Physics2D

@@ -116,10 +116,6 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene { public string name; }
-	public static class SceneManager
-	{
-		public static Scene GetActiveScene() => new Scene { name = Application.loadedLevelName };
-		public static AsyncOperation LoadSceneAsync(string name) => Application.LoadLevelAsync(name);
-	}
+	/// <summary>Named by a using directive of the game; nothing in it is called.</summary>
+	public static class SceneManager { }
 }
