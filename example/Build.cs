@@ -127,6 +127,11 @@ public static class Build
 				go.AddComponent<Image>();
 			}
 			Component c = go.AddComponent(t);
+			if (name == "gameCenterButton")
+			{
+				// Each social button carries its Android sprite.
+				go.AddComponent<SocialButton>().androidSprite = Sprite.Blank("androidSprite");
+			}
 			Fill(c, depth - 1);
 			return c;
 		}

@@ -82,7 +82,11 @@ public static partial class Scenes
 	/// </summary>
 	private static void LevelScene(int number, List<WaveData> waves, int scoreMedal, int timeMedal)
 	{
-		Build.Obj("KingTongueMain", null, 0, 0, typeof(KingTongueMain));
+		// The game's set-up object comes from the menus; a run that starts in a level makes it here.
+		if (UnityEngine.Object.FindObjectOfType<KingTongueMain>() == null)
+		{
+			Build.Obj("KingTongueMain", null, 0, 0, typeof(KingTongueMain));
+		}
 		var level = Build.Obj("Level", null, 0, 0, typeof(Level)).Get<Level>();
 		level.waves = waves;
 		level.scoreMedal = scoreMedal;
@@ -179,11 +183,16 @@ public static partial class Scenes
 		root.Get<CircleCollider2D>().radius = 2f;
 		GameObject container = Build.Obj("container", root.transform);
 		GameObject sprite = Build.Obj("sprite", container.transform, 0, 0, typeof(SpriteRenderer));
-		var clips = Clips("apparition").When("Shoot", "shoot").When("HitWall", "hitWall").When("Death", "death")
+		// A wall is hit from idle and shoot only, so a punch always ends with its EndPunch.
+		var clips = Clips("apparition").When("Shoot", "shoot").When("HitWall", "hitWall", "idle").When("HitWall", "hitWall", "shoot").When("Death", "death")
 			.When("Punch", "punch").When("PunchKill", "punch");
 		clips.State("apparition", 0.5f, "idle").On(0.5f, "ApparitionComplete");
 		clips.State("shoot", 0.2f, "idle");
 		clips.State("hitWall", 0.2f, "idle");
+		// Flying fast rolls the player into a ball, and it unrolls when slow.
+		clips.When("Speed", true, 80f, "ball", "idle").When("Speed", true, 80f, "ball", "shoot").When("Speed", false, 50f, "unroll", "ball");
+		clips.State("ball").On(0f, "StartBall");
+		clips.State("unroll", 0.1f, "idle").On(0f, "EndBall");
 		clips.State("punch", 0.3f, "idle").On(0f, "StartPunch").On(0.3f, "EndPunch");
 		foreach (string finish in new[] { "LastKick1", "LastKick2", "LastPunch1", "LastPunch2", "LastKeke1", "LastKeke2" })
 		{
@@ -254,6 +263,7 @@ public static partial class Scenes
 		{
 			arrow.gameObject.AddComponent<MobsLeftArrow>();
 			arrow.controller = Clips("hidden").When("Tween", "shown", "hidden").When("Tween", "hidden", "shown", false);
+			arrow.controller.State("shown").On(0f, "PlayArrowSound");
 		}
 		var wave = Clips("hidden").When("Display", "display");
 		wave.State("display", 1.5f, "hidden").On(1.5f, "Complete");
@@ -267,7 +277,9 @@ public static partial class Scenes
 		{
 			medal.gameObject.AddComponent<Shadow>().enabled = false;
 		}
-		Build.Clips(victory.gameObject, Clips("shown"));
+		var shown = Clips("shown");
+		shown.State("shown", 1f, "idle").On(1f, "Complete");
+		Build.Clips(victory.gameObject, shown, true);
 		Build.Clips(victory.gift.gameObject, Clips("idle").When("bounce", "bounce"));
 		var retry = Clips("flash");
 		retry.State("flash", 0.5f, "idle").On(0.5f, "OnEnd");

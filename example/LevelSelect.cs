@@ -34,6 +34,7 @@ public static partial class Scenes
 			tile.level = level;
 			tile.levelColors = worldColors;
 			tile.completeLevelSprites = new[] { Sprite.Blank("complete1"), Sprite.Blank("complete2"), Sprite.Blank("complete3") };
+			tile.giftImage.gameObject.SetActive(false);
 		}
 		Build.Ui("InfiniteScreen", levels.world5, 0, 0, typeof(InfiniteScreen));
 		var select = Build.Ui("LevelSelect", levels.world5, 0, -200, typeof(LevelSelect)).Get<LevelSelect>();

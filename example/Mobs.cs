@@ -59,8 +59,9 @@ public static partial class Scenes
 		{
 			firing.On(0.6f, "Fire1").On(0.8f, "Fire2");
 		}
-		else
+		else if (type != typeof(Superbanana))
 		{
+			// The superbanana fires nothing: its Fire is the bounce, on contact.
 			firing.On(0.6f, "Fire");
 		}
 		firing.On(1.2f, "FireComplete");

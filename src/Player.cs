@@ -318,7 +318,7 @@ public class Player : MonoBehaviour
 			IList<Mob> currentMobs = GameState.instance.currentMobs;
 			foreach (Mob mob in currentMobs)
 			{
-				Vector2 distance = (base.transform.position - mob.transform.position).To2D();
+				Vector2 distance = (mob.transform.position - base.transform.position).To2D();
 				// Mobs within 70 units are pushed away from the player; the force falls from 1000
 				// at zero distance to 500 at the range edge, and is zero beyond it.
 				float ratio = 1f - distance.magnitude / 70f;

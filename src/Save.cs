@@ -71,6 +71,8 @@ public class Save
 			this.achievmentsToSubmit = new List<AchievmentSubmit>();
 		}
 		this.preferredPlayer = PlayerPrefs.GetInt("PreferredPlayer", 0);
+		this.muteSfx = PlayerPrefs.GetInt("muteSfx", 0) == 1;
+		this.muteMusic = PlayerPrefs.GetInt("muteMusic", 0) == 1;
 		if (!PlayerPrefs.HasKey("save"))
 		{
 			Debug.Log("Creating new save");
@@ -94,8 +96,6 @@ public class Save
 				Serialize(true);
 			}
 		}
-		this.muteSfx = PlayerPrefs.GetInt("muteSfx", 0) == 1;
-		this.muteMusic = PlayerPrefs.GetInt("muteMusic", 0) == 1;
 		this.UpdateSound();
 		// Stays Busy until sign-in reports back (OnAuthFinished sets Idle), so TriggerSubmit sends
 		// nothing before then.

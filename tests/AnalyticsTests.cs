@@ -7,12 +7,14 @@ using Xunit;
 public class AnalyticsTests
 {
 	[Fact]
-	public void LevelStartReachesTheServerWhenTheVictoryScreenEnds()
+	public void LevelEventsReachTheServerWhenTheVictoryScreenEnds()
 	{
-		string output = new Play().Run("scene level2", "wait 3", "tap Bananazooka(Clone)", "wait 12");
+		string output = new Play().Run(Play.ClearLevel2());
 		Assert.Contains("[HaapiServer] create ghost", output);
 		Assert.Contains("[HaapiServer] event 3 {\"level_id\":2,\"character_id\":0}", output);
 		Assert.Contains("[HaapiServer] event 6 {\"level_id\":2,", output);
+		// Slung fast into the zooka, the player rolls as a ball: a sonic kill.
+		Assert.Contains("[HaapiServer] event 11 {\"character_id\":0,\"banana_type_id\":1,\"banana_death_type\":1,", output);
 	}
 
 	[Fact]

@@ -26,6 +26,17 @@ public class EndlessTests
 	}
 
 	[Fact]
+	public void SpikeArmedAfterTheFirstWaveEndsTheRound()
+	{
+		// With this seed the hooks clear the first wave, then fling the player onto the armed spike.
+		Play play = Open(0, 0);
+		play.env["UNITY_SEED"] = "7";
+		var taps = Enumerable.Repeat(new[] { "tap Bananazooka(Clone)", "wait 1.5" }, 7).SelectMany(pair => pair);
+		string output = play.Run(new[] { "scene level0", "wait 3" }.Concat(taps).Append("wait 2").ToArray());
+		Assert.Contains("\"wave_id\":2,\"killer_banana_type_id\":0,", output);
+	}
+
+	[Fact]
 	public void RecordIsKeptAndShownWhenNotBeaten()
 	{
 		string output = Open(100, 5).Run("scene level0", "wait 34", "show", "prefs");

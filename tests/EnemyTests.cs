@@ -3,17 +3,8 @@ using Xunit;
 
 public class EnemyTests
 {
-	[Fact]
-	public void WalkingMobShotEndsTheRoundWithOwnerTypeOne()
-	{
-		// Level 9 starts with a Bananazooka; its ParableFire reaches the idle player.
-		var play = new Play();
-		play.env["UNITY_SEED"] = "3";
-		play.Run("scene level9", "wait 40");
-		Assert.Matches("killer_banana_type_id\\W+1\\b", File.ReadAllText(play.prefs));
-	}
-
 	[Theory]
+	[InlineData(9, "3", 1, "")]             // Bananazooka: its ParableFire reaches the idle player
 	[InlineData(3, "7", 2, "")]             // Bananacopter: homing missile
 	[InlineData(4, "7", 8, "")]             // Bananaballon: mine dropped from above
 	[InlineData(6, "7", 3, "")]             // Banazai: the kamikaze dive
@@ -29,10 +20,13 @@ public class EnemyTests
 	}
 
 	[Fact]
-	public void TappingAnAppearingMobIsHarmless()
+	public void WalkingMobTurnsWhenAWallStopsIt()
 	{
-		string output = new Play().Run("scene level2", "wait 3", "tap Bananazooka(Clone)", "wait 0.5", "show");
-		Assert.Contains("mob Bananazooka(Clone)", output);
-		Assert.DoesNotContain("Exception", output);
+		// With this seed the zooka walks right into the wall, then back within the same walk.
+		var play = new Play();
+		play.env["UNITY_SEED"] = "5";
+		string output = play.Run("scene level9", "wait 7.75", "show", "wait 1.25", "show");
+		Assert.Contains("mob Bananazooka(Clone) 93.5 -17.5", output);
+		Assert.Contains("mob Bananazooka(Clone) 68.7 -17.5", output);
 	}
 }

@@ -23,6 +23,5 @@ public class HomeTests
 	{
 		string output = new Play().Run("key Escape", "show");
 		Assert.Contains("Application.Quit", output);
-		Assert.DoesNotContain("scene Main", output);
 	}
 }

@@ -3,18 +3,19 @@ using Xunit;
 public class LevelTests
 {
 	[Fact]
-	public void HookedMobIsKilledAndTheLevelIsSaved()
+	public void HookedMobIsKilledAndTheVictoryScreenShows()
 	{
-		string output = new Play().Run("scene level2", "wait 3", "tap Bananazooka(Clone)", "wait 10", "show", "prefs");
+		string output = new Play().Run(Play.ClearLevel2("show"));
 		Assert.Contains("text levelText: Level 1 - 2", output);
-		Assert.Contains("\"levels\":[{\"id\":2,", output);
+		Assert.Contains("text scoreText: 3", output);
 		Assert.DoesNotContain("Exception", output);
 	}
 
 	[Fact]
 	public void EarlyTapDuringTheIntroDoesNothing()
 	{
-		string output = new Play().Run("scene level2", "tap Floor", "wait 0.5", "show");
+		// The same tap once the intro is over hooks the floor and moves the player.
+		string output = new Play().Run("scene level2", "wait 2", "tap 10 10", "wait 0.5", "show");
 		Assert.Contains("player 0.0 -18.0", output);
 	}
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json;
 
 /// <summary>
@@ -30,6 +31,12 @@ public class Play
 	public static string Save(int[] characters, IEnumerable<object> levels, bool endless = false, int highscore = 0, int wave = 0)
 	{
 		return JsonConvert.SerializeObject(new { availablePlayers = characters, levels, isInfiniteLevelAvailable = endless, infiniteLevelPlayed = wave > 0, infiniteLevelHighScore = highscore, infiniteLevelHighestWave = wave });
+	}
+
+	/// <summary>Clears level 2: hooks its one zooka and waits for the victory screen; then the more commands.</summary>
+	public static string[] ClearLevel2(params string[] more)
+	{
+		return new[] { "scene level2", "wait 3", "tap Bananazooka(Clone)", "wait 12" }.Concat(more).ToArray();
 	}
 
 	public string Run(params string[] script)

@@ -18,10 +18,10 @@ public class PowerTests
 	}
 
 	[Fact]
-	public void EarlyPressDoesNothing()
+	public void PaintballPushesTheNearMobAway()
 	{
-		string output = As(0).Run("scene level8", "wait 4", "key Space", "wait 0.1", "show");
-		Assert.Contains("mob Bananabunker(Clone) 30.0 -17.5", output);
+		string output = As(1).Run("scene level8", "wait 14", "key Space", "wait 1", "show");
+		Assert.Contains("mob Bananabunker(Clone) 93.5 -17.5", output);
 	}
 
 	[Fact]

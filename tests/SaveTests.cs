@@ -12,7 +12,8 @@ public class SaveTests
 	public void ClearedLevelAndMuteComeBackOnTheNextRun()
 	{
 		var play = new Play();
-		play.Run("click musicButton", "wait 1", "scene level2", "wait 3", "tap Bananazooka(Clone)", "wait 12");
+		play.Run("click musicButton", "wait 1");
+		play.Run(Play.ClearLevel2());
 		string output = play.Run("prefs", "scene LevelSelect", "show");
 		Assert.Contains("pref muteMusic = 1", output);
 		Assert.Contains("\"levels\":[{\"id\":2,\"hasScoreMedal\":false,\"hasTimeMedal\":true,\"highScore\":3,", output);
@@ -21,19 +22,24 @@ public class SaveTests
 	}
 
 	[Fact]
-	public void MissingCharactersAreRepairedOnStart()
+	public void MissingCharactersAreRepairedAndTheMuteOutlivesTheQueuesWrittenOnStart()
 	{
+		// Twenty levels with character 0 only: the start unlocks characters 1 and 2 and queues
+		// worlds 1 and 2; on a phone each start queues them again and writes the queue.
 		Play play = WithSave(Enumerable.Range(1, 20).Select(id => Play.Level(id)).ToArray());
-		string output = play.Run("prefs");
-		Assert.Contains("pref save = {\"availablePlayers\":[0,1,2],", output);
-		Assert.Contains("completeWorld2", output.Replace("\"id\":2,", "completeWorld2"));
+		play.env["UNITY_PLATFORM"] = "Android";
+		string first = play.Run("click musicButton", "wait 1", "prefs");
+		Assert.Contains("pref save = {\"availablePlayers\":[0,1,2],", first);
+		Assert.Matches("pref achievments.submit = \\[\\{\"id\":1,[^\\]]*\\{\"id\":2,", first);
+		string second = play.Run("prefs");
+		Assert.Contains("pref muteMusic = 1", second);
 	}
 
 	[Fact]
 	public void ReplayThatImprovesNothingWritesNothing()
 	{
 		Play play = WithSave(Play.Level(1), Play.Level(2, false, true, 100, 0));
-		string output = play.Run("scene level2", "wait 3", "tap Bananazooka(Clone)", "wait 12", "show", "prefs");
+		string output = play.Run(Play.ClearLevel2("show", "prefs"));
 		Assert.Contains("text highscoreText: Highscore : 100", output);
 		Assert.Contains("\"highScore\":100,\"bestTime\":0}", output);
 		Assert.DoesNotContain("levels.submit", output);
@@ -43,7 +49,7 @@ public class SaveTests
 	public void BetterReplayKeepsTheBestOfBoth()
 	{
 		Play play = WithSave(Play.Level(2, true, false, 1, 500));
-		string output = play.Run("scene level2", "wait 3", "tap Bananazooka(Clone)", "wait 12", "prefs");
+		string output = play.Run(Play.ClearLevel2("prefs"));
 		Assert.Contains("{\"id\":2,\"hasScoreMedal\":true,\"hasTimeMedal\":true,\"highScore\":3,\"bestTime\":1}", output);
 	}
 

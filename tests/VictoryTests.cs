@@ -3,12 +3,10 @@ using Xunit;
 
 public class VictoryTests
 {
-	private static readonly string[] clearLevel2 = { "scene level2", "wait 3", "tap Bananazooka(Clone)", "wait 12", "show" };
-
 	[Fact]
 	public void ClearedLevelShowsItsMedalsAndNextLoadsTheNextLevel()
 	{
-		string output = new Play().Run(Script(clearLevel2, "click nextButton", "wait 2", "show"));
+		string output = new Play().Run(Play.ClearLevel2("show", "click nextButton", "wait 2", "show"));
 		// First clear and under 01:30: the completed and time medals.
 		Assert.Contains("text medalText: 2/10", output);
 		Assert.Contains("button nextButton: on", output);
@@ -21,7 +19,7 @@ public class VictoryTests
 		// Nine medals: a tenth brings the reward.
 		var levels = new[] { Play.Level(1, true, true), Play.Level(2, false, false, 2, 200), Play.Level(3, true, true), Play.Level(4, false, true) };
 		Play play = new Play().With(new { save = Play.Save(new[] { 0 }, levels) });
-		string output = play.Run(Script(clearLevel2, "click nextButton", "tap 100 100", "wait 1", "show", "tap 100 100", "wait 3", "show"));
+		string output = play.Run(Play.ClearLevel2("show", "click nextButton", "tap 100 100", "wait 1", "show", "tap 100 100", "wait 3", "show"));
 		Assert.Contains("button nextButton is disabled", output);
 		Assert.Contains("text text: New attack skin unlocked!", output);
 		Assert.Contains("text highscoreText: Highscore : 3", output);
@@ -40,26 +38,5 @@ public class VictoryTests
 		Assert.Contains("scene level11", output);
 		Assert.Contains("pref PreferredPlayer = 1", output);
 		Assert.Contains("pref save = {\"availablePlayers\":[0,1],", output);
-	}
-
-	[Fact]
-	public void MedalAndRewardArithmetic()
-	{
-		Assert.Equal("Illustrations/kt_lastPunch2", Save.GetExtraIllustrationPath(10));
-		Assert.Equal("Illustrations/kt_lastKeke2", Save.GetExtraIllustrationPath(30));
-		Assert.Equal("Illustrations/ht_lastPunch2", Save.GetExtraIllustrationPath(40));
-		Assert.Equal("Illustrations/qt_lastKeke2", Save.GetExtraIllustrationPath(120));
-		Assert.Equal("Illustrations/ht_lastKeke1", Save.GetNewPlayerIllustrationPath(1));
-		Assert.Equal("Illustrations/all_lastKeke1", Save.GetNewPlayerIllustrationPath(4));
-		Assert.Equal("02:05", Victory.GetString(125));
-		Assert.Equal("100:00", Victory.GetString(6000));
-	}
-
-	private static string[] Script(string[] start, params string[] more)
-	{
-		var all = new string[start.Length + more.Length];
-		start.CopyTo(all, 0);
-		more.CopyTo(all, start.Length);
-		return all;
 	}
 }

@@ -144,9 +144,17 @@ namespace UnityEngine
 			else { s.length = length; s.next = next; }
 			return s;
 		}
+		public readonly List<(string from, string parameter, float threshold, bool above, string to)> floatTransitions = new List<(string, string, float, bool, string)>();
 		public AnimatorController When(string parameter, string to, string from = null, bool value = true)
 		{
 			transitions.Add((from, parameter, value, to));
+			if (!states.ContainsKey(to)) State(to);
+			return this;
+		}
+		/// <summary>A transition from a state taken when a float is above (or below) a threshold.</summary>
+		public AnimatorController When(string parameter, bool above, float threshold, string to, string from)
+		{
+			floatTransitions.Add((from, parameter, threshold, above, to));
 			if (!states.ContainsKey(to)) State(to);
 			return this;
 		}
@@ -190,7 +198,8 @@ namespace UnityEngine
 				transform.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.gameObject.name == child.Key)?.gameObject.SetActive(child.Value);
 		}
 
-		public void SetTrigger(string name) { triggers.Add(name); Transitions(); }
+		/// <summary>Kept until the animator's next update takes it, as the engine does.</summary>
+		public void SetTrigger(string name) { triggers.Add(name); }
 		public void ResetTrigger(string name) { triggers.Remove(name); }
 		public void SetBool(string name, bool value) { bools[name] = value; Transitions(); }
 		public bool GetBool(string name) => bools.TryGetValue(name, out var b) && b;
@@ -208,6 +217,12 @@ namespace UnityEngine
 				bool trigger = triggers.Contains(t.parameter);
 				if (!trigger && !(t.from != null && bools.TryGetValue(t.parameter, out var b) && b == t.value)) continue;
 				triggers.Remove(t.parameter);
+				Enter(t.to);
+				return;
+			}
+			foreach (var t in controller.floatTransitions)
+			{
+				if (t.from != state || !floats.TryGetValue(t.parameter, out var f) || (f > t.threshold) != t.above) continue;
 				Enter(t.to);
 				return;
 			}
