@@ -211,8 +211,8 @@ public class Score : Resetable
 
     private void ComboComplete()
     {
-        // Without this guard n would be 0 below and the division would throw; it also stops a
-        // second completion.
+        // Nothing to complete without points: the guard skips an empty combo and stops a second
+        // completion.
         if(currentScore == 0)
         {
             return;

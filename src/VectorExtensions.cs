@@ -9,11 +9,6 @@ public static class VectorExtensions
 		return new Vector2(v.x, v.y);
 	}
 
-	public static Vector2 To2D(this Vector2 v)
-	{
-		return v;
-	}
-
 	public static Vector3 To3D(this Vector2 v)
 	{
 		return new Vector3(v.x, v.y, 0f);
@@ -25,11 +20,6 @@ public static class VectorExtensions
 	public static bool EqualTo(this Vector2 a, Vector2 b)
 	{
 		return Mathf.Approximately(a.x, b.x) && Mathf.Approximately(a.y, b.y);
-	}
-
-	public static bool EqualTo(this Vector3 a, Vector3 b)
-	{
-		return Mathf.Approximately(a.x, b.x) && Mathf.Approximately(a.y, b.y) && Mathf.Approximately(a.z, b.z);
 	}
 }
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Xunit;
 
 public class SocialTests
@@ -34,6 +35,9 @@ public class RankTests
 	{
 		Play play = EndlessTests.Open(5000, 5, "[0]");
 		play.env["UNITY_PLATFORM"] = "Android";
+		// The other players: friends friend1 (Ana) and friend2 (Bo), and a stranger ahead of all.
+		play.env["LEADERBOARDS"] = play.prefs + ".boards";
+		File.WriteAllText(play.prefs + ".boards", "{\"LEADERBOARD_ID_SCORE_0\": {\"friend1\": 90000, \"friend2\": 1000, \"stranger\": 250000}}");
 		string output = play.Run("scene LevelSelect", "wait 1", "show");
 		Assert.Contains("[Social] score 5000 to LEADERBOARD_ID_SCORE_0", output);
 		Assert.Contains("text rank: #3", output);

@@ -13,7 +13,7 @@ using BestHTTP.Authentication;
 
 namespace BestHTTP
 {
-	public enum HTTPMethods { Get, Head, Post, Put, Delete }
+	public enum HTTPMethods { Get, Post }
 
 	public delegate void OnRequestFinishedDelegate(HTTPRequest originalRequest, HTTPResponse response);
 
@@ -28,7 +28,6 @@ namespace BestHTTP
 		public int StatusCode { get; internal set; }
 		public byte[] Data { get; internal set; }
 		public string DataAsText => Data == null ? null : Encoding.UTF8.GetString(Data);
-		public bool IsSuccess => StatusCode >= 200 && StatusCode < 300;
 	}
 
 	public class HTTPRequest
@@ -39,7 +38,6 @@ namespace BestHTTP
 		public HTTPMethods MethodType { get; }
 		public Credentials Credentials { get; set; }
 		public byte[] RawData { get; set; }
-		public HTTPResponse Response { get; private set; }
 
 		public HTTPRequest(Uri uri, HTTPMethods method, OnRequestFinishedDelegate callback)
 		{
@@ -82,7 +80,6 @@ namespace BestHTTP
 				{
 					response = null;
 				}
-				Response = response;
 				UnityEngine.Host.Later(() => callback(this, response));
 				Interlocked.Decrement(ref UnityEngine.Host.pendingAnswers);
 			});
@@ -95,7 +92,7 @@ namespace BestHTTP
 
 namespace BestHTTP.Authentication
 {
-	public enum AuthenticationTypes { Unknown, Basic, Digest }
+	public enum AuthenticationTypes { Basic }
 
 	public class Credentials
 	{

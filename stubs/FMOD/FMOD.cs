@@ -6,14 +6,14 @@ using UnityEngine;
 
 namespace FMOD
 {
-	public enum RESULT { OK, ERR_EVENT_NOTFOUND }
+	public enum RESULT { OK }
 	public struct ATTRIBUTES_3D { public Vector3 position; }
 }
 
 namespace FMOD.Studio
 {
 	public enum STOP_MODE { ALLOWFADEOUT, IMMEDIATE }
-	public enum PLAYBACK_STATE { PLAYING, SUSTAINING, STOPPED, STARTING, STOPPING }
+	public enum PLAYBACK_STATE { PLAYING, SUSTAINING, STOPPED, STARTING }
 
 	public static class UnityUtil
 	{
@@ -24,7 +24,6 @@ namespace FMOD.Studio
 	{
 		public float value { get; private set; }
 		public RESULT setValue(float v) { value = v; return RESULT.OK; }
-		public RESULT getValue(out float v) { v = value; return RESULT.OK; }
 	}
 
 	public class EventInstance
@@ -71,7 +70,6 @@ namespace FMOD.Studio
 public class FMODAsset : UnityEngine.Object
 {
 	public string path;
-	public string id;
 }
 
 public class FMOD_StudioSystem
@@ -79,15 +77,10 @@ public class FMOD_StudioSystem
 	static FMOD_StudioSystem shared;
 	public static FMOD_StudioSystem instance => shared ?? (shared = new FMOD_StudioSystem());
 	public FMOD.Studio.System System { get; } = new FMOD.Studio.System();
-	/// <summary>The instances made so far, newest last (what a sound designer's live view shows).</summary>
-	public readonly List<FMOD.Studio.EventInstance> instances = new List<FMOD.Studio.EventInstance>();
 	public FMOD.Studio.EventInstance GetEvent(string path)
 	{
 		if (string.IsNullOrEmpty(path) || !(path.StartsWith("event:/") || path.StartsWith("snapshot:/"))) return null;
-		var e = new FMOD.Studio.EventInstance(path);
-		instances.Add(e);
-		if (instances.Count > 2000) instances.RemoveRange(0, 1000);
-		return e;
+		return new FMOD.Studio.EventInstance(path);
 	}
 	public FMOD.Studio.EventInstance GetEvent(FMODAsset asset) => GetEvent(asset.path);
 }

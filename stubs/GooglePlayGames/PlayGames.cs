@@ -52,26 +52,24 @@ namespace GooglePlayGames
 
 namespace GooglePlayGames.BasicApi
 {
-	public enum DataSource { ReadCacheOrNetwork, ReadNetworkOnly }
-	public enum LeaderboardTimeSpan { Daily, Weekly, AllTime }
-	public enum UIStatus { Valid, InternalError }
+	public enum DataSource { ReadCacheOrNetwork }
+	public enum LeaderboardTimeSpan { AllTime }
+	public enum UIStatus { }
 
 	public class PlayGamesClientConfiguration
 	{
-		public bool savedGames { get; private set; }
 		public class Builder
 		{
-			bool savedGames;
-			public Builder EnableSavedGames() { savedGames = true; return this; }
-			public PlayGamesClientConfiguration Build() => new PlayGamesClientConfiguration { savedGames = savedGames };
+			public Builder EnableSavedGames() => this;
+			public PlayGamesClientConfiguration Build() => new PlayGamesClientConfiguration();
 		}
 	}
 }
 
 namespace GooglePlayGames.BasicApi.SavedGame
 {
-	public enum ConflictResolutionStrategy { UseLongestPlaytime, UseOriginal, UseUnmerged }
-	public enum SavedGameRequestStatus { Success, TimeoutError, InternalError, AuthenticationError, BadInputError }
+	public enum ConflictResolutionStrategy { UseOriginal }
+	public enum SavedGameRequestStatus { Success, AuthenticationError, BadInputError }
 
 	public interface ISavedGameMetadata { string Description { get; } }
 

@@ -1,6 +1,6 @@
 // Stand-in of the analytics server that Haapi calls, on 127.0.0.1: it answers create ghost, sign on,
 // start session, send event(s) and delete ghost as the game's callbacks expect, unzips the bodies,
-// and keeps and prints the events it receives.
+// and prints the events it receives.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,12 +19,7 @@ public class HaapiServer : IDisposable
 	readonly HashSet<string> deleted = new HashSet<string>();
 	int nextId = 1;
 
-	/// <summary>Every event received: (session, event number, data, date).</summary>
-	public readonly List<(string session, int eventId, string data, string date)> events = new List<(string, int, string, string)>();
-	/// <summary>Every call received, by path, in order.</summary>
-	public readonly List<string> calls = new List<string>();
 	public string BaseUrl { get; }
-	public bool quiet;
 
 	public HaapiServer()
 	{
@@ -66,7 +61,6 @@ public class HaapiServer : IDisposable
 		string body = "";
 		lock (this)
 		{
-			calls.Add(call);
 			switch (call)
 			{
 				case "Account/CreateGhost":
@@ -85,12 +79,12 @@ public class HaapiServer : IDisposable
 					break;
 				case "Game/SendEvent":
 					status = 204;
-					Add(args["session_id"], int.Parse(args["event_id"]), args["data"], args["date"]);
+					Print("event " + args["event_id"] + " " + args["data"] + " in " + args["session_id"]);
 					break;
 				case "Game/SendEvents":
 					status = 204;
 					foreach (JObject e in JArray.Parse(args["events"]))
-						Add(args["session_id"], (int)e["event_id"], e["data"].ToString(Newtonsoft.Json.Formatting.None), (string)e["date"]);
+						Print("event " + (int)e["event_id"] + " " + e["data"].ToString(Newtonsoft.Json.Formatting.None) + " in " + args["session_id"]);
 					break;
 				case "Account/DeleteGhost":
 					status = ghosts.Remove(args["uid"]) ? 204 : 604;
@@ -108,13 +102,7 @@ public class HaapiServer : IDisposable
 		context.Response.Close();
 	}
 
-	void Add(string session, int id, string data, string date)
-	{
-		events.Add((session, id, data, date));
-		Print("event " + id + " " + data + " in " + session);
-	}
-
-	void Print(string line) { if (!quiet) Console.WriteLine("[HaapiServer] " + line); }
+	static void Print(string line) { Console.WriteLine("[HaapiServer] " + line); }
 
 	static string Body(HttpListenerRequest request)
 	{

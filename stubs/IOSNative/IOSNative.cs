@@ -23,7 +23,7 @@ public class GK_AchievementProgressResult : ISN_Result
 	public GK_AchievementProgressResult(bool success) : base(success) { }
 }
 
-public enum GK_TimeSpan { TODAY, WEEK, ALL_TIME }
+public enum GK_TimeSpan { ALL_TIME }
 
 public static class GameCenterManager
 {

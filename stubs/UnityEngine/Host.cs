@@ -27,8 +27,6 @@ namespace UnityEngine
 		static (string name, AsyncOperation op)? pendingLoad;
 		static float fixedAccumulator;
 
-		/// <summary>Errors the game's scripts threw and the engine logged, as the engine does.</summary>
-		public static int errors { get; private set; }
 		public static bool quitRequested { get; internal set; }
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
@@ -262,7 +260,6 @@ namespace UnityEngine
 
 		internal static void LogError(Exception e)
 		{
-			errors++;
 			Console.Error.WriteLine("Exception: " + e);
 		}
 
@@ -316,7 +313,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress => isDone ? 1f : 0f;
 		internal override bool Ready => isDone;
 	}
 
@@ -335,7 +331,7 @@ namespace UnityEngine
 		public static int frameCount { get; internal set; }
 	}
 
-	public enum KeyCode { None, Escape, Space, Return, Backspace }
+	public enum KeyCode { Escape, Space }
 
 	public static class Input
 	{
@@ -351,13 +347,11 @@ namespace UnityEngine
 		internal static void EndFrame() { keys.Clear(); mouseDown = false; touchCount = 0; }
 
 		public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
-		public static bool GetKey(KeyCode key) => keys.Contains(key);
 		public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
-		public static bool GetMouseButton(int button) => button == 0 && mouseDown;
 	}
 
 	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, WP8Player }
-	public enum SystemLanguage { English, French, German, Spanish, Italian, Unknown }
+	public enum SystemLanguage { English, French }
 
 	public static class Application
 	{
@@ -411,7 +405,6 @@ namespace UnityEngine
 		public static void Log(object message) { Console.WriteLine(message); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
-		public static void LogException(Exception e) { Host.LogError(e); }
 	}
 
 	public static class Screen
@@ -423,7 +416,8 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		public static string deviceUniqueIdentifier => "device-" + Environment.MachineName.GetHashCode().ToString("x8");
+		/// <summary>The same for a machine on every start: a hash of its name that does not vary per process.</summary>
+		public static string deviceUniqueIdentifier => "device-" + BitConverter.ToString(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName)), 0, 4).Replace("-", "").ToLowerInvariant();
 		public static int systemMemorySize => 2048;
 	}
 

@@ -12,7 +12,6 @@ namespace UnityEngine
 	public class Object
 	{
 		internal bool destroyed;
-		internal bool destroyQueued;
 		public string name { get; set; } = "";
 
 		public static bool operator ==(Object a, Object b)
@@ -22,7 +21,6 @@ namespace UnityEngine
 			return ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) => !(a == b);
-		public static implicit operator bool(Object o) => o != null;
 		public override bool Equals(object o) => ReferenceEquals(this, o);
 		public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
 		public override string ToString() => name;
@@ -36,10 +34,9 @@ namespace UnityEngine
 		public static void Destroy(Object obj, float t)
 		{
 			if (obj == null) return;
-			if (t <= 0f) { obj.destroyQueued = true; Host.destroyQueue.Add(obj); }
+			if (t <= 0f) Host.destroyQueue.Add(obj);
 			else Host.delayedDestroy.Add((Time.time + t, obj));
 		}
-		public static void DestroyImmediate(Object obj) => Host.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object obj)
 		{
 			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
@@ -47,7 +44,6 @@ namespace UnityEngine
 		}
 		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			var list = new List<Object>();
@@ -90,7 +86,6 @@ namespace UnityEngine
 		}
 		internal void Attach(Component c) { c.gameObject = this; components.Add(c); }
 
-		public GameObject gameObject => this;
 		public bool activeSelf => activeSelfValue;
 		public bool activeInHierarchy => !destroyed && !prefab && activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -136,8 +131,6 @@ namespace UnityEngine
 			}
 			return default(T);
 		}
-		public void SendMessage(string method, object value = null) => Host.Send(this, method, value);
-		public bool CompareTag(string t) => tag == t;
 	}
 
 	public class Component : Object
@@ -145,16 +138,12 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 		public Transform transform => gameObject.transform;
 		public new string name { get { return gameObject.name; } set { gameObject.name = value; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		internal bool awoken;
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
-		public Component GetComponent(Type type) => gameObject.GetComponent(type);
 		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-		public void SendMessage(string method, object value = null) => gameObject.SendMessage(method, value);
-		public bool CompareTag(string t) => gameObject.tag == t;
 		public override string ToString() => gameObject == null ? GetType().Name : gameObject.name + " (" + GetType().Name + ")";
 	}
 
@@ -198,7 +187,6 @@ namespace UnityEngine
 			Host.Step(co);
 			return co;
 		}
-		public void StopCoroutine(Coroutine co) { if (co != null) { co.done = true; coroutines.Remove(co); } }
 		public void StopAllCoroutines()
 		{
 			foreach (var co in coroutines) co.done = true;
@@ -216,10 +204,8 @@ namespace UnityEngine
 
 		public Transform parent { get { return parentValue; } set { SetParent(value); } }
 		public Transform root { get { var t = this; while (t.parentValue != null) t = t.parentValue; return t; } }
-		public int childCount => children.Count;
 		public Transform GetChild(int i) => children[i];
 		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-		public Transform Find(string n) => children.FirstOrDefault(c => c.gameObject.name == n);
 
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -255,10 +241,6 @@ namespace UnityEngine
 			set { localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
 		}
 		public Vector3 lossyScale => parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale);
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -293,8 +275,6 @@ namespace UnityEngine
 	{
 		public Vector2 sizeDelta = new Vector2(100, 100);
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 		public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
 		public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 	}
@@ -306,11 +286,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)]
 	public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)]
-	public class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)]
 	public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field)]
-	public class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
 
 	/// <summary>Copies a prefab or live object tree the way the engine's Instantiate does.</summary>
 	static class Clone
@@ -357,7 +333,6 @@ namespace UnityEngine
 		static void FixFields(Component src, Component dst, Dictionary<Object, Object> map)
 		{
 			dst.destroyed = false;
-			dst.destroyQueued = false;
 			dst.awoken = false;
 			if (dst is MonoBehaviour mb) { mb.started = false; mb.coroutines = new List<Coroutine>(); }
 			for (Type type = src.GetType(); type != typeof(Component) && type != null; type = type.BaseType)

@@ -40,7 +40,6 @@ namespace UnityEngine
 			if (isKinematic) return;
 			if (mode == ForceMode2D.Impulse) angularVelocity += t / mass * Mathf.Rad2Deg; else torque += t;
 		}
-		public void MovePosition(Vector2 p) { position = p; }
 		internal bool dynamic => !isKinematic && simulated;
 	}
 
@@ -52,16 +51,6 @@ namespace UnityEngine
 		public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 		internal Vector2 center => transform.TransformPoint(offset);
 		internal abstract Vector2 halfExtents { get; }
-		public Bounds bounds => new Bounds(center, halfExtents * 2);
-	}
-
-	public struct Bounds
-	{
-		public Vector3 center, size;
-		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-		public Vector3 extents => size / 2;
-		public Vector3 min => center - extents;
-		public Vector3 max => center + extents;
 	}
 
 	public class CircleCollider2D : Collider2D
@@ -89,14 +78,12 @@ namespace UnityEngine
 
 	public struct ContactPoint2D
 	{
-		public Vector2 point;
 		public Vector2 normal;
 	}
 
 	public class Collision2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Collider2D otherCollider { get; internal set; }
 		public Rigidbody2D rigidbody => collider.attachedRigidbody;
 		public Transform transform => collider.transform;
 		public GameObject gameObject => collider.gameObject;
@@ -107,12 +94,9 @@ namespace UnityEngine
 	public struct RaycastHit2D
 	{
 		public Vector2 point;
-		public Vector2 normal;
 		public float distance;
-		public float fraction;
 		public Collider2D collider;
 		public Transform transform => collider == null ? null : collider.transform;
-		public Rigidbody2D rigidbody => collider == null ? null : collider.attachedRigidbody;
 		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 
@@ -136,7 +120,6 @@ namespace UnityEngine
 			if (ignore) { ignored.Add((a, b)); ignored.Add((b, a)); }
 			else { ignored.Remove((a, b)); ignored.Remove((b, a)); }
 		}
-		public static bool GetIgnoreLayerCollision(int a, int b) => ignored.Contains((a, b));
 
 		static List<Collider2D> Colliders() => UnityEngine.Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToList();
 
@@ -182,9 +165,8 @@ namespace UnityEngine
 					Resolve(ra, rbb, normal, depth, a, b);
 					if (!was)
 					{
-						Vector2 point = a.center + normal * (a.halfExtents.x);
-						var ca = new Collision2D { collider = b, otherCollider = a, relativeVelocity = vb - va, contacts = new[] { new ContactPoint2D { point = point, normal = -normal } } };
-						var cb = new Collision2D { collider = a, otherCollider = b, relativeVelocity = va - vb, contacts = new[] { new ContactPoint2D { point = point, normal = normal } } };
+						var ca = new Collision2D { collider = b, relativeVelocity = vb - va, contacts = new[] { new ContactPoint2D { normal = -normal } } };
+						var cb = new Collision2D { collider = a, relativeVelocity = va - vb, contacts = new[] { new ContactPoint2D { normal = normal } } };
 						messages.Add(() => { Send(a, "OnCollisionEnter2D", ca); Send(b, "OnCollisionEnter2D", cb); });
 					}
 				}
@@ -195,8 +177,8 @@ namespace UnityEngine
 				if (old.Value) messages.Add(() => { Send(a, "OnTriggerExit2D", b); Send(b, "OnTriggerExit2D", a); });
 				else messages.Add(() =>
 				{
-					Send(a, "OnCollisionExit2D", new Collision2D { collider = b, otherCollider = a, contacts = new ContactPoint2D[0] });
-					Send(b, "OnCollisionExit2D", new Collision2D { collider = a, otherCollider = b, contacts = new ContactPoint2D[0] });
+					Send(a, "OnCollisionExit2D", new Collision2D { collider = b, contacts = new ContactPoint2D[0] });
+					Send(b, "OnCollisionExit2D", new Collision2D { collider = a, contacts = new ContactPoint2D[0] });
 				});
 			}
 			touching = now;
@@ -302,48 +284,43 @@ namespace UnityEngine
 			foreach (var c in Colliders())
 			{
 				if ((mask & (1 << c.gameObject.layer)) == 0 || c.isTrigger && !queriesHitTriggers) continue;
-				float t; Vector2 n;
-				if (!(c is CircleCollider2D cc ? RayCircle(o, d, cc.center, cc.worldRadius, out t, out n) : RayBox(o, d, c.center, c.halfExtents, out t, out n))) continue;
+				float t;
+				if (!(c is CircleCollider2D cc ? RayCircle(o, d, cc.center, cc.worldRadius, out t) : RayBox(o, d, c.center, c.halfExtents, out t))) continue;
 				if (t > max) continue;
-				hits.Add(new RaycastHit2D { point = o + d * t, normal = n, distance = t, fraction = float.IsInfinity(max) ? 0 : t / max, collider = c });
+				hits.Add(new RaycastHit2D { point = o + d * t, distance = t, collider = c });
 			}
 			return hits.OrderBy(h => h.distance);
 		}
 
-		static bool RayCircle(Vector2 o, Vector2 d, Vector2 c, float r, out float t, out Vector2 n)
+		static bool RayCircle(Vector2 o, Vector2 d, Vector2 c, float r, out float t)
 		{
 			Vector2 m = o - c;
 			float b = Vector2.Dot(m, d), cc = Vector2.Dot(m, m) - r * r;
-			t = 0; n = -d;
+			t = 0;
 			if (cc <= 0) return true;
 			if (b > 0) return false;
 			float disc = b * b - cc;
 			if (disc < 0) return false;
 			t = -b - Mathf.Sqrt(disc);
-			n = (o + d * t - c).normalized;
 			return true;
 		}
 
-		static bool RayBox(Vector2 o, Vector2 d, Vector2 c, Vector2 h, out float t, out Vector2 n)
+		static bool RayBox(Vector2 o, Vector2 d, Vector2 c, Vector2 h, out float t)
 		{
 			Vector2 min = c - h, max = c + h;
-			t = 0; n = -d;
+			t = 0;
 			if (o.x >= min.x && o.x <= max.x && o.y >= min.y && o.y <= max.y) return true;
 			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-			Vector2 nmin = Vector2.zero;
 			for (int i = 0; i < 2; i++)
 			{
 				float oi = o[i], di = d[i], lo = min[i], hi = max[i];
 				if (Mathf.Abs(di) < 1e-8f) { if (oi < lo || oi > hi) return false; continue; }
 				float t1 = (lo - oi) / di, t2 = (hi - oi) / di;
-				Vector2 face = Vector2.zero; face[i] = -1;
-				if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; face[i] = 1; }
-				if (t1 > tmin) { tmin = t1; nmin = face; }
-				tmax = Mathf.Min(tmax, t2);
+				tmin = Mathf.Max(tmin, Mathf.Min(t1, t2));
+				tmax = Mathf.Min(tmax, Mathf.Max(t1, t2));
 			}
 			if (tmin > tmax || tmax < 0) return false;
 			t = tmin;
-			n = nmin;
 			return true;
 		}
 	}

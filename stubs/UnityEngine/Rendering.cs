@@ -11,7 +11,6 @@ namespace UnityEngine
 	{
 		public Vector2 pivot = new Vector2(50, 50);
 		public Rect textureRect = new Rect(0, 0, 100, 100);
-		public Rect rect => textureRect;
 		static readonly Dictionary<string, Sprite> blanks = new Dictionary<string, Sprite>();
 		/// <summary>A blank placeholder named after its path.</summary>
 		public static Sprite Blank(string path)
@@ -24,9 +23,7 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public void SetColor(string name, Color c) { colors[name] = c; }
-		public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
 	}
 
 	public class Renderer : Component
@@ -34,9 +31,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		Material materialValue;
 		public Material material { get { return materialValue ?? (materialValue = new Material()); } set { materialValue = value; } }
-		public Material sharedMaterial { get { return material; } set { material = value; } }
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
 		/// <summary>Seen by a camera: the object's position is inside the main camera's view.</summary>
 		public bool isVisible
 		{
@@ -52,9 +46,7 @@ namespace UnityEngine
 
 	public class SpriteRenderer : Renderer
 	{
-		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 	}
 
 	public class LineRenderer : Renderer
@@ -66,7 +58,6 @@ namespace UnityEngine
 		public int positionCount { get { return positions.Length; } set { Array.Resize(ref positions, value); } }
 		public void SetVertexCount(int n) { positionCount = n; }
 		public void SetPosition(int i, Vector3 p) { positions[i] = p; }
-		public Vector3 GetPosition(int i) => positions[i];
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
 		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 	}
@@ -74,28 +65,19 @@ namespace UnityEngine
 	public class TrailRenderer : Renderer
 	{
 		public float time;
-		public float startWidth, endWidth;
-		public void Clear() { }
 	}
 
 	public class ParticleSystem : Component
 	{
 		public bool isPlaying { get; private set; }
-		public int emitted { get; private set; }
 		public void Play() { isPlaying = true; }
-		public void Play(bool withChildren) { Play(); }
 		public void Stop() { isPlaying = false; }
-		public void Stop(bool withChildren) { Stop(); }
 		public void Clear() { }
-		public void Clear(bool withChildren) { }
-		public void Emit(int count) { emitted += count; }
 	}
 
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public Color backgroundColor = Color.black;
 		public float aspect => (float)Screen.width / Screen.height;
 		public static Camera main => UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.gameObject.tag == "MainCamera") ?? UnityEngine.Object.FindObjectOfType<Camera>();
 		public Vector3 WorldToViewportPoint(Vector3 p)
@@ -160,7 +142,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+	public enum AnimatorUpdateMode { Normal, UnscaledTime }
 
 	public struct AnimatorStateInfo
 	{
@@ -180,7 +162,6 @@ namespace UnityEngine
 		float stateTime;
 		int nextEvent;
 
-		public string currentState => state;
 		internal void Restart()
 		{
 			triggers.Clear();
@@ -202,10 +183,7 @@ namespace UnityEngine
 		public void SetTrigger(string name) { triggers.Add(name); }
 		public void ResetTrigger(string name) { triggers.Remove(name); }
 		public void SetBool(string name, bool value) { bools[name] = value; Transitions(); }
-		public bool GetBool(string name) => bools.TryGetValue(name, out var b) && b;
 		public void SetFloat(string name, float value) { floats[name] = value; }
-		public float GetFloat(string name) => floats.TryGetValue(name, out var f) ? f : 0f;
-		public void Play(string name) { Enter(name); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { state = state };
 
 		void Transitions()

@@ -28,17 +28,12 @@ namespace UnityEngine
 				return values;
 			}
 		}
-		/// <summary>Forgets what was read, so the next access reads the file again.</summary>
-		public static void Reload() { values = null; }
 		public static IEnumerable<KeyValuePair<string, object>> All => Values.OrderBy(kv => kv.Key, StringComparer.Ordinal);
 		public static bool HasKey(string key) => Values.ContainsKey(key);
 		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 		public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
 		public static void SetInt(string key, int value) { Values[key] = value; }
-		public static void SetFloat(string key, float value) { Values[key] = value; }
 		public static void SetString(string key, string value) { Values[key] = value; }
 		public static void Save() { File.WriteAllText(path, JsonConvert.SerializeObject(Values, Formatting.Indented)); }
 	}
@@ -72,7 +67,7 @@ namespace UnityEngine.SocialPlatforms
 		void LoadFriends(Action<bool> callback);
 	}
 	public interface IAchievement { string id { get; set; } double percentCompleted { get; set; } bool completed { get; } }
-	public interface IScore { string leaderboardID { get; } long value { get; } string userID { get; } int rank { get; } }
+	public interface IScore { long value { get; } string userID { get; } int rank { get; } }
 	public interface ILeaderboard
 	{
 		string id { get; set; }
@@ -94,11 +89,11 @@ namespace UnityEngine.SocialPlatforms
 
 	class Profile : IUserProfile { public string id { get; set; } public string userName { get; set; } }
 	class Achievement : IAchievement { public string id { get; set; } public double percentCompleted { get; set; } public bool completed => percentCompleted >= 100; }
-	class Score : IScore { public string leaderboardID { get; set; } public long value { get; set; } public string userID { get; set; } public int rank { get; set; } }
+	class Score : IScore { public long value { get; set; } public string userID { get; set; } public int rank { get; set; } }
 
 	/// <summary>
 	/// The sign-in stand-in: one player with a few friends; the scores and achievements reported
-	/// are kept in memory (the friends' scores are given once) and each report is printed.
+	/// are kept in memory (the other players' scores are read from a file) and each report is printed.
 	/// </summary>
 	public class Local : ISocialPlatform, ILocalUser
 	{
@@ -128,15 +123,21 @@ namespace UnityEngine.SocialPlatforms
 		public void ReportScore(long score, string board, Action<bool> callback)
 		{
 			Console.WriteLine("[Social] score " + score + " to " + board);
-			if (!boards.TryGetValue(board, out var list)) boards[board] = list = SeedBoard(board);
+			var list = Scores(board);
 			list.RemoveAll(s => s.userID == id);
-			list.Add(new Score { leaderboardID = board, value = score, userID = id });
+			list.Add(new Score { value = score, userID = id });
 			Host.Later(() => callback(true));
 		}
-		static List<Score> SeedBoard(string board) => new List<Score> {
-			new Score { leaderboardID = board, value = 90000, userID = "friend1" },
-			new Score { leaderboardID = board, value = 1000, userID = "friend2" },
-			new Score { leaderboardID = board, value = 250000, userID = "stranger" } };
+		/// <summary>A board's scores: at first the other players' ones from the JSON file that
+		/// LEADERBOARDS names ({"board": {"player id": score}}), none when it is unset.</summary>
+		static List<Score> Scores(string board)
+		{
+			if (boards.TryGetValue(board, out var list)) return list;
+			string path = Environment.GetEnvironmentVariable("LEADERBOARDS");
+			var others = !string.IsNullOrEmpty(path) && File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, long>>>(File.ReadAllText(path)) : null;
+			list = others != null && others.TryGetValue(board, out var scores) ? scores.Select(s => new Score { value = s.Value, userID = s.Key }).ToList() : new List<Score>();
+			return boards[board] = list;
+		}
 		public void ReportProgress(string achievementId, double progress, Action<bool> callback)
 		{
 			Console.WriteLine("[Social] achievement " + achievementId + " " + progress);
@@ -157,8 +158,7 @@ namespace UnityEngine.SocialPlatforms
 			public void SetUserFilter(string[] userIDs) { filter = userIDs; }
 			public void LoadScores(Action<bool> callback)
 			{
-				if (!boards.TryGetValue(id ?? "", out var list)) boards[id ?? ""] = list = SeedBoard(id);
-				var ranked = list.OrderByDescending(s => s.value).Select((s, i) => new Score { leaderboardID = s.leaderboardID, value = s.value, userID = s.userID, rank = i + 1 }).ToList();
+				var ranked = Scores(id ?? "").OrderByDescending(s => s.value).Select((s, i) => new Score { value = s.value, userID = s.userID, rank = i + 1 }).ToList();
 				localUserScore = ranked.FirstOrDefault(s => s.userID == "player");
 				scores = ranked.Where(s => filter == null || filter.Contains(s.userID)).Cast<IScore>().ToArray();
 				Host.Later(() => callback(true));
@@ -178,11 +178,9 @@ namespace UnityEngine.Advertisements
 	public static class Advertisement
 	{
 		public static bool isShowing { get; private set; }
-		public static int shown { get; private set; }
 		public static bool IsReady() => true;
 		public static void Show()
 		{
-			shown++;
 			Console.WriteLine("[Ads] ad shown");
 		}
 	}

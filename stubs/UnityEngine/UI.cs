@@ -12,8 +12,6 @@ namespace UnityEngine.Events
 	{
 		List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction a) { listeners.Add(a); }
-		public void RemoveListener(UnityAction a) { listeners.Remove(a); }
-		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke() { foreach (var a in listeners.ToArray()) a(); }
 	}
 }
@@ -31,7 +29,6 @@ namespace UnityEngine.EventSystems
 namespace UnityEngine
 {
 	public enum TextAlignment { Left, Center, Right }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 }
 
 namespace UnityEngine.UI
@@ -41,10 +38,7 @@ namespace UnityEngine.UI
 	public class Graphic : MonoBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
-		public Material material;
 		public RectTransform rectTransform => transform as RectTransform;
-		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
 		public void SetNativeSize() { }
 	}
 
@@ -54,27 +48,19 @@ namespace UnityEngine.UI
 	{
 		public string text = "";
 		public int fontSize = 14;
-		public TextAnchor alignment;
 		/// <summary>About half the font size a character, as a proportional font lays it out.</summary>
 		public float preferredWidth => (text ?? "").Length * fontSize * 0.5f;
-		public float preferredHeight => fontSize * 1.2f;
 	}
-
-	public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
 	public class Image : MaskableGraphic
 	{
 		public Sprite sprite;
-		public Sprite overrideSprite;
 		public float fillAmount = 1f;
-		public FillMethod fillMethod;
 	}
 
 	public class Selectable : MonoBehaviour
 	{
 		public bool interactable = true;
-		public Graphic targetGraphic;
-		public Image image => targetGraphic as Image ?? GetComponent<Image>();
 	}
 
 	public class Button : Selectable
@@ -92,14 +78,12 @@ namespace UnityEngine.UI
 
 	public class Mask : MonoBehaviour
 	{
-		public bool showMaskGraphic = true;
 		public RectTransform rectTransform => transform as RectTransform;
 	}
 
 	public class Shadow : MonoBehaviour
 	{
 		public Color effectColor = Color.black;
-		public Vector2 effectDistance = new Vector2(1, -1);
 	}
 
 	public class Outline : Shadow { }
