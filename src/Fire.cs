@@ -58,6 +58,11 @@ public abstract class Fire : Element
 
 	protected virtual void Start()
 	{
+		// A projectile that Awake already exploded stays dead and still.
+		if (this.dead)
+		{
+			return;
+		}
 		this.timer = 0f;
 		this.dead = false;
 		this.currentVelocity = this.startSpeed;

@@ -13,7 +13,7 @@ public class GlobalAlpha : MonoBehaviour {
 
     [Range(0f,1f)]
 	public float alpha = 1;
-	float appliedAlpha = 1;
+	float appliedAlpha = -1;
 
 	void Awake () {
 		images = GetComponentsInChildren<Image>(true);

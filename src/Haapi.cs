@@ -676,6 +676,12 @@ public class Haapi : MonoBehaviour
 		bool first = true;
 		foreach (KeyValuePair<string, string> kvp in parameters)
 		{
+			// A value the platform cannot give, such as the os of a platform GetOs does not name,
+			// is left out.
+			if (kvp.Value == null)
+			{
+				continue;
+			}
 			if (!first)
 			{
 				args.Append("&");

@@ -32,10 +32,11 @@ public class InfiniteScreen : MonoBehaviour
 
 	private void Start()
 	{
-		// When endless mode is locked the texts keep their scene defaults and no button listener
-		// is added.
+		// When endless mode is locked the texts keep their scene defaults, no button listener is
+		// added and Update, which would load the ranks, stays off.
 		if (!Save.instance.IsInfiniteLevelAvailable())
 		{
+			enabled = false;
 			return;
 		}
 

@@ -198,7 +198,7 @@ public abstract class Mob : Element
 						// A projectile fast enough breaks a resting mob and survives; otherwise it
 						// is the one that explodes.
 						if (impactForce.magnitude > mob.breakSpeed) {
-							mob.r2D.AddForce(direction * r2D.velocity.magnitude, ForceMode2D.Impulse);
+							mob.r2D.AddForce(-direction * r2D.velocity.magnitude, ForceMode2D.Impulse);
 							mob.Explode(DestroyedBy.EXPLODED_BY_MOB, mob.r2D.velocity);
 						} else {
 							Player.instance.Keke(angle);

@@ -288,8 +288,10 @@ public class Player : MonoBehaviour
 		float halfHeight = cam.orthographicSize * 0.95f;
 		// Each new point must be at least 1.6 orthographic sizes from the previous one so
 		// consecutive dash stops jump visibly across the screen; the loop retries until that holds
-		// and stops at once when there is no previous point.
-		float minDistance = cam.orthographicSize * 1.6f;
+		// and stops at once when there is no previous point. When the larger half extent is shorter,
+		// as on a 4:3 or portrait screen, it is used instead: every point of the area has points
+		// farther than that, so the loop always ends.
+		float minDistance = Mathf.Min(cam.orthographicSize * 1.6f, Mathf.Max(halfWidth, halfHeight));
 		Vector2 position;
 		do
 		{

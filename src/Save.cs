@@ -153,7 +153,7 @@ public class Save
 
 	private void CheckAchievements()
 	{
-		if (GetMedalCount() == 90)
+		if (GetMedalCount() >= 90)
 		{
 			AddAchievment("completeMedals90");
 		}
@@ -480,11 +480,11 @@ public class Save
 			{
 				AddAchievment("completeMedalsWorld" + world2);
 			}
-			if (GetMedalCount() == 90)
+			if (GetMedalCount() >= 90)
 			{
 				AddAchievment("completeMedals90");
 			}
-			else if (GetMedalCount() == Save.TOTAL_MEDAL)
+			if (GetMedalCount() == Save.TOTAL_MEDAL)
 			{
 				AddAchievment("completeMedals120");
 			}

@@ -117,6 +117,7 @@ public class Tutorial : Resetable
 		if (m_waitingPlayerLp != null)
 		{
 			m_waitingPlayerLp.stop(STOP_MODE.IMMEDIATE);
+			m_waitingPlayerLp.release();
 		}
 
 		FMODUtils.Play(Sounds.uiTutoActionPlayer, false, target.transform);
@@ -155,6 +156,7 @@ public class Tutorial : Resetable
 		if (m_waitingPlayerLp != null)
 		{
 			m_waitingPlayerLp.stop(STOP_MODE.IMMEDIATE);
+			m_waitingPlayerLp.release();
 		}
 
 		SoundManager.instance.SetLastPunchMix(false);

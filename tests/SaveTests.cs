@@ -36,6 +36,17 @@ public class SaveTests
 	}
 
 	[Fact]
+	public void ClearThatJumpsPastNinetyMedalsStillGivesTheirAchievement()
+	{
+		// 89 medals; the first clear of level 2 brings two more.
+		var levels = new[] { 1 }.Concat(Enumerable.Range(3, 28)).Select(id => Play.Level(id, true, true)).Append(Play.Level(31, false, true));
+		Play play = new Play().With(new { save = Play.Save(new[] { 0, 1, 2, 3 }, levels) });
+		play.env["UNITY_PLATFORM"] = "Android";
+		string output = play.Run(Play.ClearLevel2());
+		Assert.Contains("[Social] achievement ACHIEVEMENT_ID_COMPLETE_MEDALS_90 100", output);
+	}
+
+	[Fact]
 	public void ReplayThatImprovesNothingWritesNothing()
 	{
 		Play play = WithSave(Play.Level(1), Play.Level(2, false, true, 100, 0));
