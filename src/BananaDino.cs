@@ -110,13 +110,13 @@ public class BananaDino : WalkingMob
 
 	private void Fire1()
 	{
-		((Fire)UnityEngine.Object.Instantiate(this.fire, this.firePlaceHolder.transform.position, Quaternion.Euler(0f, 0f, (this.fireAngle + 1f) * 57.29578f))).OverrideOwner(this.GetBananaType());
+		((Fire)UnityEngine.Object.Instantiate(this.fire, this.firePlaceHolder.transform.position, Quaternion.Euler(0f, 0f, (this.fireAngle + 1f) * Mathf.Rad2Deg))).OverrideOwner(this.GetBananaType());
 		FMODUtils.Play(this.fireSnd, false, base.transform);
 	}
 
 	private void Fire2()
 	{
-		((Fire)UnityEngine.Object.Instantiate(this.fire, this.firePlaceHolder.transform.position, Quaternion.Euler(0f, 0f, this.fireAngle * 57.29578f))).OverrideOwner(this.GetBananaType());
+		((Fire)UnityEngine.Object.Instantiate(this.fire, this.firePlaceHolder.transform.position, Quaternion.Euler(0f, 0f, this.fireAngle * Mathf.Rad2Deg))).OverrideOwner(this.GetBananaType());
 		FMODUtils.Play(this.fireSnd, false, base.transform);
 	}
 

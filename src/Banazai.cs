@@ -122,7 +122,7 @@ public class Banazai : FlyingMob
 			this.lookingRight = (this.kamikazeVelocity.x > 0f);
 			// The sprite is flipped for left-facing, so 180 degrees is added to keep the nose
 			// along the velocity.
-			base.transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(this.kamikazeVelocity.y, this.kamikazeVelocity.x) * 57.29578f + ((!this.lookingRight) ? 180f : 0f));
+			base.transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(this.kamikazeVelocity.y, this.kamikazeVelocity.x) * Mathf.Rad2Deg + ((!this.lookingRight) ? 180f : 0f));
 		}
 		else
 		{
@@ -198,7 +198,7 @@ public class Banazai : FlyingMob
 			}
 			else
 			{
-				float angle = Mathf.Atan2(Player.instance.r2D.velocity.y, Player.instance.r2D.velocity.x) * 57.29578f;
+				float angle = Mathf.Atan2(Player.instance.r2D.velocity.y, Player.instance.r2D.velocity.x) * Mathf.Rad2Deg;
 				if (hitRigidbody == null)
 				{
 					Player.instance.Keke(angle);
@@ -235,7 +235,7 @@ public class Banazai : FlyingMob
 		this.kamikazeVelocity = vector.normalized * 100f;
 		this.r2D.velocity = this.kamikazeVelocity;
 		// The facing chosen in OnFiring picks between the raw angle and the flipped one.
-		base.transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(vector.y, vector.x) * 57.29578f + ((!this.lookingRight) ? 180f : 0f));
+		base.transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(vector.y, vector.x) * Mathf.Rad2Deg + ((!this.lookingRight) ? 180f : 0f));
 		this.r2D.mass = 10f;
 	}
 

@@ -67,9 +67,9 @@ public abstract class Fire : Element
 		this.dead = false;
 		this.currentVelocity = this.startSpeed;
 		this.startAngle = base.transform.localRotation.eulerAngles.z;
-		// Launch direction comes from the spawn rotation; 0.0174532924 converts degrees to
-		// radians, so a z of 90 sends it straight up at startSpeed.
-		this.r2D.velocity = new Vector2(Mathf.Cos(this.startAngle * 0.0174532924f), Mathf.Sin(this.startAngle * 0.0174532924f)) * this.currentVelocity;
+		// Launch direction comes from the spawn rotation, converted from degrees to radians, so a z
+		// of 90 sends it straight up at startSpeed.
+		this.r2D.velocity = new Vector2(Mathf.Cos(this.startAngle * Mathf.Deg2Rad), Mathf.Sin(this.startAngle * Mathf.Deg2Rad)) * this.currentVelocity;
 	}
 
 	protected virtual void Update()

@@ -28,7 +28,7 @@ public class HomingFire : Fire
 		// After a shockwave the missile keeps the new speed and faces its new direction instead of
 		// snapping back.
 		this.currentVelocity = this.r2D.velocity.magnitude;
-		base.transform.localRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(this.r2D.velocity.y, this.r2D.velocity.x) * 57.29578f);
+		base.transform.localRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(this.r2D.velocity.y, this.r2D.velocity.x) * Mathf.Rad2Deg);
 	}
 
 	protected override void InternalUpdate()
@@ -39,13 +39,13 @@ public class HomingFire : Fire
 		// 50 it turns at half of lerpRotation degrees per second.
 		float t = Mathf.Clamp01((this.radarSize - magnitude) / this.radarSize);
 		Vector3 normalized = (Player.instance.transform.position - base.transform.position).normalized;
-		float num2 = Mathf.Atan2(normalized.y, normalized.x) * 57.29578f;
+		float num2 = Mathf.Atan2(normalized.y, normalized.x) * Mathf.Rad2Deg;
 		num = Mathf.MoveTowardsAngle(num, num2, Time.deltaTime * this.lerpRotation * t);
 		// Speed is reapplied each frame along the new heading, so currentVelocity alone sets the
 		// magnitude.
-		this.r2D.velocity = new Vector2(Mathf.Cos(num * 0.0174532924f), Mathf.Sin(num * 0.0174532924f)) * this.currentVelocity;
+		this.r2D.velocity = new Vector2(Mathf.Cos(num * Mathf.Deg2Rad), Mathf.Sin(num * Mathf.Deg2Rad)) * this.currentVelocity;
 		Vector2 normalized2 = this.r2D.velocity.normalized;
-		base.transform.localRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(normalized2.y, normalized2.x) * 57.29578f);
+		base.transform.localRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(normalized2.y, normalized2.x) * Mathf.Rad2Deg);
 		if (this.fire != null)
 		{
 			// Keeps the looping engine sound positioned on the moving missile.

@@ -14,7 +14,7 @@ public class ParableFire : Fire
 	protected override void InternalUpdate()
 	{
 		Vector2 normalized = this.r2D.velocity.normalized;
-		base.transform.localRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(normalized.y, normalized.x) * 57.29578f);
+		base.transform.localRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(normalized.y, normalized.x) * Mathf.Rad2Deg);
 		this.r2D.velocity = normalized * this.currentVelocity;
 	}
 

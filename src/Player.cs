@@ -464,7 +464,7 @@ public class Player : MonoBehaviour
 		{
 			// The punch angle is snapped to 0 or 180 depending on whether the hit angle points
 			// right or left, so the finishing pose is always horizontal.
-			punchAngle = ((Mathf.Cos(angle * ((float)Math.PI / 180f)) > 0f) ? 0f : 180f);
+			punchAngle = ((Mathf.Cos(angle * Mathf.Deg2Rad) > 0f) ? 0f : 180f);
 			// Only a projectile kick on the last mob triggers the finisher; a plain kick just
 			// plays the punch animation.
 			if (GameState.instance.LastOne() && isProjectile)
@@ -482,7 +482,7 @@ public class Player : MonoBehaviour
 	{
 		if (allowLastPunch)
 		{
-			punchAngle = ((Mathf.Cos(angle * ((float)Math.PI / 180f)) > 0f) ? 0f : 180f);
+			punchAngle = ((Mathf.Cos(angle * Mathf.Deg2Rad) > 0f) ? 0f : 180f);
 			if (GameState.instance.LastOne())
 			{
 				StartCoroutine(LastPunch(LastType.Punch));
@@ -498,7 +498,7 @@ public class Player : MonoBehaviour
 	{
 		if (allowLastPunch)
 		{
-			punchAngle = ((Mathf.Cos(angle * ((float)Math.PI / 180f)) > 0f) ? 0f : 180f);
+			punchAngle = ((Mathf.Cos(angle * Mathf.Deg2Rad) > 0f) ? 0f : 180f);
 			if (GameState.instance.LastOne())
 			{
 				StartCoroutine(LastPunch(LastType.Keke));
@@ -511,7 +511,7 @@ public class Player : MonoBehaviour
 		float z = currentRotation.eulerAngles.z;
 		// When the angle faces left, the sprite is mirrored and rotated by a further 180 degrees
 		// so it never appears upside down.
-		if (Mathf.Cos(z * ((float)Math.PI / 180f)) < 0f)
+		if (Mathf.Cos(z * Mathf.Deg2Rad) < 0f)
 		{
 			spriteRenderer.localRotation = Quaternion.Euler(0f, 0f, z + 180f);
 			spriteRenderer.localScale = new Vector3(-1f, 1f, 1f);
@@ -736,21 +736,21 @@ public class Player : MonoBehaviour
 			dontTurn = dontTurn && Mathf.Abs(r2D.velocity.x) < 1f && Mathf.Abs(r2D.velocity.y) < 5f;
 			direction = ((!dontTurn) ? r2D.velocity.normalized : ((spriteRenderer.localScale.x > 0f) ? Vector2.right : new Vector2(-1f, 0f)));
 		}
-		Quaternion targetRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(direction.y, direction.x) * 57.29578f);
+		Quaternion targetRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg);
 		float currentAngle = currentRotation.eulerAngles.z;
 		float targetAngle = targetRotation.eulerAngles.z;
-		float currentCos = Mathf.Cos(currentAngle * ((float)Math.PI / 180f));
-		float targetCos = Mathf.Cos(targetAngle * ((float)Math.PI / 180f));
+		float currentCos = Mathf.Cos(currentAngle * Mathf.Deg2Rad);
+		float targetCos = Mathf.Cos(targetAngle * Mathf.Deg2Rad);
 		// When the facing crosses between left and right, the current angle is mirrored across the
 		// vertical axis first, so the slerp turns the short way and does not sweep through upside
 		// down.
 		if (currentCos < 0f && targetCos > 0f)
 		{
-			currentRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(Mathf.Sin(currentAngle * ((float)Math.PI / 180f)), 0f - currentCos) * 57.29578f);
+			currentRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(Mathf.Sin(currentAngle * Mathf.Deg2Rad), 0f - currentCos) * Mathf.Rad2Deg);
 		}
 		else if (currentCos > 0f && targetCos < 0f)
 		{
-			currentRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(Mathf.Sin(currentAngle * ((float)Math.PI / 180f)), 0f - currentCos) * 57.29578f);
+			currentRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(Mathf.Sin(currentAngle * Mathf.Deg2Rad), 0f - currentCos) * Mathf.Rad2Deg);
 		}
 		currentRotation = Quaternion.Slerp(currentRotation, targetRotation, Time.deltaTime * 10f);
 		UpdateRotation();

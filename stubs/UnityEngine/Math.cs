@@ -172,7 +172,7 @@ namespace UnityEngine
 	{
 		public const float PI = (float)Math.PI;
 		public const float Deg2Rad = PI / 180f;
-		public const float Rad2Deg = 180f / PI;
+		public const float Rad2Deg = 57.29578f;
 		public const float Infinity = float.PositiveInfinity;
 		public static float Abs(float v) => Math.Abs(v);
 		public static float Sin(float v) => (float)Math.Sin(v);
