@@ -105,7 +105,7 @@ public class Bananabunker : Mob
 			this.mineTimer += Time.deltaTime;
 			// It reopens only after staying disconnected more than 0.25 seconds, so brief drops of
 			// the connection do not make it flicker.
-			if (this.mineTimer > 0.25f)
+			if (this.mineTimer > mineDuration)
 			{
 				this.mine = false;
 				this.animator.SetBool("mine", false);

@@ -117,8 +117,8 @@ public class Banazai : FlyingMob
 			// the dive mass is restored and the dive redirected along the push at kamikaze speed.
 			this.r2D.mass = this.previousMass;
 			this.r2D.AddForce(force, ForceMode2D.Impulse);
-			this.r2D.mass = 10f;
-			this.kamikazeVelocity = force.normalized * 100f;
+			this.r2D.mass = kamikazeMass;
+			this.kamikazeVelocity = force.normalized * kamikazeSpeed;
 			this.lookingRight = (this.kamikazeVelocity.x > 0f);
 			// The sprite is flipped for left-facing, so 180 degrees is added to keep the nose
 			// along the velocity.
@@ -232,11 +232,11 @@ public class Banazai : FlyingMob
 		base.Fire();
 		this.kamikaze = true;
 		Vector3 vector = Player.instance.transform.position - base.transform.position;
-		this.kamikazeVelocity = vector.normalized * 100f;
+		this.kamikazeVelocity = vector.normalized * kamikazeSpeed;
 		this.r2D.velocity = this.kamikazeVelocity;
 		// The facing chosen in OnFiring picks between the raw angle and the flipped one.
 		base.transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(vector.y, vector.x) * Mathf.Rad2Deg + ((!this.lookingRight) ? 180f : 0f));
-		this.r2D.mass = 10f;
+		this.r2D.mass = kamikazeMass;
 	}
 
 	protected override void ChangeVelocity(Vector2 targetVelocity)

@@ -99,9 +99,9 @@ public abstract class Fire : Element
 	{
 		if (collider == Player.instance.col2D)
 		{
-			// Same value as harmlessDuration: contact with the player in the first 0.2 seconds is
-			// ignored so a projectile cannot kill right at its spawn point.
-			if (this.timer < 0.2f)
+			// Contact with the player in the first 0.2 seconds is ignored so a projectile cannot kill
+			// right at its spawn point.
+			if (this.timer < harmlessDuration)
 			{
 				return;
 			}

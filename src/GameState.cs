@@ -198,17 +198,17 @@ public class GameState
         var newReward = justUnlockedReward ? Save.GetExtraIllustrationPath(medalCountUntilNextReward) : null;
         // Every tenth level finished for the first time unlocks the next world and its character
         // illustration.
-        var justUnlockedNewWorld = justCompletedLevel && level % 10 == 0;
+        var justUnlockedNewWorld = justCompletedLevel && level % Save.LEVEL_COUNT_PER_WORLD == 0;
         if (justUnlockedReward)
         {
-            KPI.AttitudeUnlock(newMedalCount / 10);
+            KPI.AttitudeUnlock(newMedalCount / Save.MEDAL_COUNT_FOR_REWARD);
         }
-        var newKtpath = justUnlockedNewWorld ? Save.GetNewPlayerIllustrationPath(level / 10) : null;
+        var newKtpath = justUnlockedNewWorld ? Save.GetNewPlayerIllustrationPath(level / Save.LEVEL_COUNT_PER_WORLD) : null;
         if (justUnlockedNewWorld)
         {
             Levels.startOnWorld = 0;
-            var newKt = level / 10;
-            if (newKt < 4)
+            var newKt = level / Save.LEVEL_COUNT_PER_WORLD;
+            if (newKt < Save.AVAILABLE_KT)
             {
                 KPI.CharacterUnlock(newKt);
             }
@@ -448,7 +448,7 @@ public class GameState
     public void Init(int level, int player, int scoreMedal, int timeMedal, IList<WaveData> waves, MobScore mobScore,
         Sounds music, Vector3 startPosition)
     {
-        infiniteMode = level == 0;
+        infiniteMode = level == Save.INFINITE_LEVEL_ID;
         tuto = level == 1;
         this.level = level;
         this.music = music;
@@ -724,13 +724,13 @@ public class GameState
 
     public string GetLevelName()
     {
-        if (level == 0)
+        if (level == Save.INFINITE_LEVEL_ID)
         {
             return "Infinite Level";
         }
         var world = Save.GetWorldFor(level);
         // Example: level 23 in world 3 gives 23 - 20 = 3, shown as "Level 3 - 3".
-        var currentLevel = level - (world - 1) * 10;
+        var currentLevel = level - (world - 1) * Save.LEVEL_COUNT_PER_WORLD;
         return string.Format("Level {0} - {1}", world, currentLevel);
     }
 

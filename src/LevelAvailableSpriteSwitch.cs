@@ -10,7 +10,7 @@ public class LevelAvailableSpriteSwitch : MonoBehaviour
 	private void Start()
 	{
 		// Worlds above 4 stand for the endless world, which has its own unlock rule.
-		if (world > 4) // infinite world
+		if (world > Save.TOTAL_WORLD) // infinite world
 		{
 			GetComponent<Image>().sprite = Save.instance.IsInfiniteLevelAvailable() ? availableSprite : unavailableSprite;
 		}

@@ -30,9 +30,9 @@ public class LevelButton : MonoBehaviour
 	{
 		// Levels 1-10 use color 0, 11-20 color 1, and so on; levelColors needs one entry per block
 		// of ten.
-		outline.effectColor = levelColors[(level - 1) / 10];
+		outline.effectColor = levelColors[(level - 1) / Save.LEVEL_COUNT_PER_WORLD];
 		// Number shown within its block, e.g. level 23 gives 23 - 20 = "3.".
-		text.text = (level - ((level - 1) / 10 * 10)).ToString(CultureInfo.InvariantCulture) + ".";
+		text.text = (level - ((level - 1) / Save.LEVEL_COUNT_PER_WORLD * Save.LEVEL_COUNT_PER_WORLD)).ToString(CultureInfo.InvariantCulture) + ".";
 		availableStateImage.gameObject.SetActive(false);
 		otherStatesImage.gameObject.SetActive(true);
 
@@ -87,7 +87,7 @@ public class LevelButton : MonoBehaviour
 		if (empty)
 		{
 			img.sprite = emptyMedalSprite;
-			img.color = levelColors[(level - 1) / 10];
+			img.color = levelColors[(level - 1) / Save.LEVEL_COUNT_PER_WORLD];
 		}
 		else
 		{
@@ -103,13 +103,13 @@ public class LevelButton : MonoBehaviour
 		if (medalCount == 0)
 		{
 			otherStatesImage.sprite = emptyLevelSprite;
-			otherStatesImage.color = levelColors[(level - 1) / 10];
+			otherStatesImage.color = levelColors[(level - 1) / Save.LEVEL_COUNT_PER_WORLD];
 
 			// Every tenth level shows a gift while it has no medals.
-			if (level % 10 == 0)
+			if (level % Save.LEVEL_COUNT_PER_WORLD == 0)
 			{
 				giftImage.gameObject.SetActive(true);
-				giftImage.color = levelColors[(level - 1) / 10];
+				giftImage.color = levelColors[(level - 1) / Save.LEVEL_COUNT_PER_WORLD];
 			}
 		}
 		else

@@ -68,7 +68,7 @@ public class Levels : MonoBehaviour
 		position5 = decor5.transform.localPosition;
 		medalText.text = Save.instance.GetMedalCount() + "/" + Save.instance.GetNextRewardMedalCount();
 
-		if (Save.instance.GetMedalCount() == 120)
+		if (Save.instance.GetMedalCount() == Save.TOTAL_MEDAL)
 		{
 			allMedalsSprite.gameObject.SetActive(true);
 			giftSprite.gameObject.SetActive(false);
@@ -150,7 +150,7 @@ public class Levels : MonoBehaviour
 	private void NextKT()
 	{
 		selectedKt++;
-		if (selectedKt == 4)
+		if (selectedKt == Save.AVAILABLE_KT)
 		{
 			selectedKt = 0;
 		}

@@ -323,10 +323,10 @@ public class Player : MonoBehaviour
 				Vector2 distance = (mob.transform.position - base.transform.position).To2D();
 				// Mobs within 70 units are pushed away from the player; the force falls from 1000
 				// at zero distance to 500 at the range edge, and is zero beyond it.
-				float ratio = 1f - distance.magnitude / 70f;
+				float ratio = 1f - distance.magnitude / PINBALL_RANGE;
 				if (ratio > 0f)
 				{
-					mob.r2D.AddForce(distance.normalized * (0.5f + 0.5f * ratio) * 1000f);
+					mob.r2D.AddForce(distance.normalized * (0.5f + 0.5f * ratio) * PINBALL_STRENGTH);
 				}
 			}
 			yield return null;
@@ -342,10 +342,10 @@ public class Player : MonoBehaviour
 		Vector2 direction = (element.transform.position - base.transform.position).To2D();
 		// Same falloff as the paintball push but with a higher floor: an element at distance 0
 		// gets 150 and one at 49 gets about 106.
-		float ratio = 1f - direction.magnitude / 50f;
+		float ratio = 1f - direction.magnitude / SHOCKWAVE_RANGE;
 		if (ratio > 0f)
 		{
-			element.ApplyShockwave(direction.normalized * (0.7f + 0.3f * ratio) * 150f);
+			element.ApplyShockwave(direction.normalized * (0.7f + 0.3f * ratio) * SHOCKWAVE_STRENGTH);
 		}
 	}
 

@@ -140,7 +140,7 @@ public class Save
 		}
 		// One character per 10 completed levels, capped at 3. With 25 completed levels, characters
 		// 1 and 2 are unlocked.
-		for (int p = 1; p * 10 <= GetLevelCompletedCount() && p < 4; p++)
+		for (int p = 1; p * LEVEL_COUNT_PER_WORLD <= GetLevelCompletedCount() && p < AVAILABLE_KT; p++)
 		{
 			if (!IsPlayerAvailable(p))
 			{
@@ -163,7 +163,7 @@ public class Save
 		}
 		// A world counts as complete once 10 * world levels are done, since levels are finished in
 		// order. With 20 completed, worlds 1 and 2 are granted.
-		for (int world = 1; world * 10 <= GetLevelCompletedCount() && world <= 4; world++)
+		for (int world = 1; world * LEVEL_COUNT_PER_WORLD <= GetLevelCompletedCount() && world <= TOTAL_WORLD; world++)
 		{
 			AddAchievment("completeWorld" + world);
 			if (GetMedalCountForWorld(world) == MEDAL_COUNT_PER_WORLD)
@@ -431,7 +431,7 @@ public class Save
 			data.levels.Add(level);
 			// Every tenth level ends a world. Levels 10, 20 and 30 unlock the character numbered
 			// after that world, while level 40 unlocks endless mode instead.
-			if (levelId % 10 == 0)
+			if (levelId % LEVEL_COUNT_PER_WORLD == 0)
 			{
 				int world = GetWorldFor(levelId);
 				AddAchievment("completeWorld" + world);
@@ -500,7 +500,7 @@ public class Save
 	{
 		// Levels 1-10 are world 1 and 11-20 world 2: level 10 gives (9 / 10) + 1 = 1, and level 11
 		// gives 2.
-		return (level - 1) / 10 + 1;
+		return (level - 1) / LEVEL_COUNT_PER_WORLD + 1;
 	}
 
 	public void SaveInfiniteResult(int score, int wave)
@@ -530,12 +530,12 @@ public class Save
 			data.infiniteLevelHighScore = score;
 			// Level id 0 stands for endless mode. Its score goes to "score.0" and its highest wave
 			// goes through the time queue to "time.0".
-			AddLevelToSubmitScore(0);
+			AddLevelToSubmitScore(INFINITE_LEVEL_ID);
 		}
 		if (highestWave)
 		{
 			data.infiniteLevelHighestWave = wave;
-			AddLevelToSubmitTime(0);
+			AddLevelToSubmitTime(INFINITE_LEVEL_ID);
 		}
 		if (highScore || highestWave)
 		{
@@ -556,14 +556,14 @@ public class Save
 	public int GetAvailableWorldCount()
 	{
 		// With 20 completed levels this gives min(4, 3) = 3 worlds.
-		return Mathf.Min(4, this.GetLevelCompletedCount() / 10 + 1);
+		return Mathf.Min(TOTAL_WORLD, this.GetLevelCompletedCount() / LEVEL_COUNT_PER_WORLD + 1);
 	}
 
 	public bool IsLevelAvailable(int level)
 	{
 		// A level is open when every level before it is done. With 3 completed, level 4 is open
 		// and level 5 is not.
-		return (level != 0) ? (level - 1 <= this.GetLevelCompletedCount()) : this.IsInfiniteLevelAvailable();
+		return (level != INFINITE_LEVEL_ID) ? (level - 1 <= this.GetLevelCompletedCount()) : this.IsInfiniteLevelAvailable();
 	}
 
 	public bool IsInfiniteLevelAvailable()
@@ -590,7 +590,7 @@ public class Save
 	{
 		int nextLevel = this.GetLevelCompletedCount() + 1;
 		// After all 40 levels the next level is 0, the endless-mode id.
-		return (nextLevel > Save.TOTAL_LEVEL) ? 0 : nextLevel;
+		return (nextLevel > Save.TOTAL_LEVEL) ? INFINITE_LEVEL_ID : nextLevel;
 	}
 
 	public bool HasExtraIllustration(int player, LastType lastType)
@@ -891,7 +891,7 @@ public class Save
 			}
 			// The value is read when it is sent, not when it was queued, so the latest record is
 			// what gets reported.
-			Social.ReportScore((long) ((level != 0) ? GetLevel(level).highScore : GetInfiniteHighscore()), leaderboard, new Action<bool>(this.OnSubmittedScore));
+			Social.ReportScore((long) ((level != INFINITE_LEVEL_ID) ? GetLevel(level).highScore : GetInfiniteHighscore()), leaderboard, new Action<bool>(this.OnSubmittedScore));
 		}
 		else if (levelsToSubmitTime.Count > 0)
 		{
@@ -902,7 +902,7 @@ public class Save
 			{
 				leaderboard2 = Leaderboards.GetByName(leaderboard2);
 			}
-			Social.ReportScore((long) ((level2 != 0) ? GetLevel(level2).bestTime : GetInfiniteHighestWave()), leaderboard2, new Action<bool>(this.OnSubmittedTime));
+			Social.ReportScore((long) ((level2 != INFINITE_LEVEL_ID) ? GetLevel(level2).bestTime : GetInfiniteHighestWave()), leaderboard2, new Action<bool>(this.OnSubmittedTime));
 		}
 		else if (achievmentsToSubmit.Count > 0)
 		{

@@ -121,7 +121,7 @@ public class Score : Resetable
             timer += Time.deltaTime;
         }
         // The combo bar fills over 7.5 seconds; p runs from 0 to 1 over that span.
-        float p = Mathf.Clamp01(timer / 7.5f);
+        float p = Mathf.Clamp01(timer / GameState.COMBO_TIMER);
         Vector2 size = comboMask.rectTransform.sizeDelta;
         size.x = comboFront.preferredWidth;
         size.y = p * comboInitialheight;
@@ -129,7 +129,7 @@ public class Score : Resetable
 
         // b turns positive blinkDuration seconds before the 7.5 second mark; with the 2 second
         // default, blinking runs from 5.5 to 7.5 seconds and the combo completes after that.
-        float b = (timer - 7.5f) + blinkDuration;
+        float b = (timer - GameState.COMBO_TIMER) + blinkDuration;
         if(b > 0)
         {
             if(b > blinkDuration)
@@ -163,7 +163,7 @@ public class Score : Resetable
         animator.SetTrigger("Point");
         current.text = score.ToString(CultureInfo.InvariantCulture);
         // A combo value of 15 shows MAX; the max sound plays only when MAX was not already shown.
-        var isMax = comboValue == 15;
+        var isMax = comboValue == GameState.COMBO_MAX;
         if (isMax && !comboBack.text.Equals(MAX))
         {
             FMODUtils.Play(Sounds.uiScoreMax);

@@ -36,7 +36,7 @@ public class Sun : Fire
 	{
 		if (collider == Player.instance.col2D)
 		{
-			if (this.timer < 0.2f)
+			if (this.timer < harmlessDuration)
 			{
 				return;
 			}

@@ -133,7 +133,7 @@ public class Victory : Resetable
 		Ads.Trigger();
 		// Level 40 leads back to level select; every other level goes on to the scene "level" plus
 		// the next number.
-		if(GameState.instance.level == 40)
+		if(GameState.instance.level == Save.TOTAL_LEVEL)
 		{
 			LoadingScreen.instance.Load("LevelSelect");
 		}
@@ -524,14 +524,14 @@ public class Victory : Resetable
 
 			SetMedalCount();
 
-			// 120 is treated as the maximum medal total: the all-medals image replaces the gift
+			// At the maximum medal total the all-medals image replaces the gift
 			// and no next-reward target is counted down.
-			allMedalsSprite.gameObject.SetActive(medalCount == 120);
-			giftSprite.gameObject.SetActive(!(medalCount == 120));
+			allMedalsSprite.gameObject.SetActive(medalCount == Save.TOTAL_MEDAL);
+			giftSprite.gameObject.SetActive(!(medalCount == Save.TOTAL_MEDAL));
 
 			yield return StartCoroutine(NewReward.instance.Display(justGotReward, false));
 
-			if(medalCount != 120)
+			if(medalCount != Save.TOTAL_MEDAL)
 			{
 				yield return StartCoroutine(DisplayNextReward());
 			}
