@@ -208,11 +208,11 @@ public class Banazai : FlyingMob
 				}
 				else
 				{
-					Mob component = hit.GetComponent<Mob>();
+					Mob mob = hit.GetComponent<Mob>();
 					// A rigidbody that is not a Mob leaves the diver unharmed.
-					if (component != null)
+					if (mob != null)
 					{
-						component.Explode(Mob.DestroyedBy.HIT_MOB_WHILE_PROJECTILE, hitRigidbody.velocity);
+						mob.Explode(Mob.DestroyedBy.HIT_MOB_WHILE_PROJECTILE, hitRigidbody.velocity);
 						Player.instance.Keke(angle);
 						this.Explode(Mob.DestroyedBy.SELF_KILLED_ON_MOB, this.r2D.velocity);
 					}
@@ -231,11 +231,11 @@ public class Banazai : FlyingMob
 		this.firing = false;
 		base.Fire();
 		this.kamikaze = true;
-		Vector3 vector = Player.instance.transform.position - base.transform.position;
-		this.kamikazeVelocity = vector.normalized * kamikazeSpeed;
+		Vector3 toPlayer = Player.instance.transform.position - base.transform.position;
+		this.kamikazeVelocity = toPlayer.normalized * kamikazeSpeed;
 		this.r2D.velocity = this.kamikazeVelocity;
 		// The facing chosen in OnFiring picks between the raw angle and the flipped one.
-		base.transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(vector.y, vector.x) * Mathf.Rad2Deg + ((!this.lookingRight) ? 180f : 0f));
+		base.transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(toPlayer.y, toPlayer.x) * Mathf.Rad2Deg + ((!this.lookingRight) ? 180f : 0f));
 		this.r2D.mass = kamikazeMass;
 	}
 

@@ -66,15 +66,15 @@ public class Camera2D : MonoBehaviour {
 			var shake = 0f;
 			foreach(var s in shakes) {
 				// Smooth shakes fade linearly. Intensity 4, duration 1 and 0.5 s left gives 2.
-				var temp = s.smooth ? s.timer / s.duration * s.intensity : s.intensity;
+				var intensity = s.smooth ? s.timer / s.duration * s.intensity : s.intensity;
 				if(s.position.HasValue) {
 					// Distance from the player weakens the shake. At 0.002, 1000 units away
 					// removes 2.
-					temp = Mathf.Max(0, temp - Vector2.Distance(Player.instance.transform.position.To2D(), s.position.Value.To2D()) * distanceShakeReduction);
+					intensity = Mathf.Max(0, intensity - Vector2.Distance(Player.instance.transform.position.To2D(), s.position.Value.To2D()) * distanceShakeReduction);
 				}
 				// Timers only run in this branch, so shakes pause while the override is active.
 				s.timer -= Time.deltaTime;
-				shake = Mathf.Max(shake, temp);
+				shake = Mathf.Max(shake, intensity);
 			}
 			// A time scale of 0 (paused) gives no shake.
 			shake *= Time.timeScale;

@@ -46,12 +46,12 @@ public static class FMODUtils {
 		}
 	}
 
-	public static EventInstance Play(Sounds sound, bool looping = false, Transform transform = null) {
-		return Play(sound, looping, (Dictionary<string, float>)null, transform);
+	public static EventInstance Play(Sounds sound, bool update3DAttributes = false, Transform transform = null) {
+		return Play(sound, update3DAttributes, (Dictionary<string, float>)null, transform);
 	}
 
-	public static EventInstance Play(Sounds sound, bool looping, string paramName, float paramValue, Transform transform = null) {
-		return Play(sound, looping, new Dictionary<string, float> {
+	public static EventInstance Play(Sounds sound, bool update3DAttributes, string paramName, float paramValue, Transform transform = null) {
+		return Play(sound, update3DAttributes, new Dictionary<string, float> {
 			{ paramName, paramValue }
 		}, transform);
 	}

@@ -122,10 +122,10 @@ public abstract class Fire : Element
 		this.r2D.velocity = Vector2.zero;
 		this.r2D.isKinematic = true;
 		Camera2D.instance.Shake(this.explosionShakeDuration, this.explosionShakeIntensity, this.explosionShakeSmooth, new Vector3?(base.transform.position));
-		ParticleSystem componentInChildren = base.GetComponentInChildren<ParticleSystem>();
-		if (componentInChildren != null)
+		ParticleSystem particles = base.GetComponentInChildren<ParticleSystem>();
+		if (particles != null)
 		{
-			componentInChildren.Stop();
+			particles.Stop();
 		}
 		this.dead = true;
 		// After this the projectile is no longer tracked by GameState; the object itself is

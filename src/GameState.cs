@@ -349,7 +349,7 @@ public class GameState
         return currentMobs.Count == 1;
     }
 
-    public void Collect(Mob mob, Mob.DestroyedBy destroydBy)
+    public void Collect(Mob mob, Mob.DestroyedBy destroyedBy)
     {
         if (Player.instance.IsDead())
         {
@@ -387,7 +387,7 @@ public class GameState
 
         float multiplier = 1;
         var scoreStyle = 1;
-        switch (destroydBy)
+        switch (destroyedBy)
         {
             case Mob.DestroyedBy.HIT_WALL_WHILE_PROJECTILE:
             case Mob.DestroyedBy.HIT_MOB_WHILE_PROJECTILE:
@@ -480,7 +480,7 @@ public class GameState
         {
             warnings = Object.FindObjectsOfType<InfiniteWarning>();
             // Spikes are shuffled each time infinite mode starts.
-            spikes = Object.FindObjectsOfType<InfiniteSpike>().OrderBy(portal => UnityEngine.Random.value).ToList();
+            spikes = Object.FindObjectsOfType<InfiniteSpike>().OrderBy(spike => UnityEngine.Random.value).ToList();
         }
         currentWave = 0;
         currentScore = 0;
@@ -633,13 +633,13 @@ public class GameState
         {
             return;
         }
-        for (var alreadyUsedPortalIndex = 0; alreadyUsedPortalIndex < shuffledPortals.Count; alreadyUsedPortalIndex++)
+        for (var portalIndex = 0; portalIndex < shuffledPortals.Count; portalIndex++)
         {
-            if (alreadyUsedPortalIndexes.Contains(alreadyUsedPortalIndex))
+            if (alreadyUsedPortalIndexes.Contains(portalIndex))
             {
                 continue;
             }
-            var mobPortal = shuffledPortals[alreadyUsedPortalIndex];
+            var mobPortal = shuffledPortals[portalIndex];
             // A portal only takes mobs whose flying flag matches its own. If no unused portal
             // fits, the mob is skipped with a warning.
             if (mobPortal.flying != mob.flying)
@@ -649,7 +649,7 @@ public class GameState
             // In sync mode every mob appears at once. Otherwise each mob is delayed by SPAWN_DELAY
             // times the number already placed, so the third mob waits 0.2 s.
             StartCoroutine(SpawnCoroutine(sync ? 0 : alreadyUsedPortalIndexes.Count * SPAWN_DELAY, mobPortal, mob));
-            alreadyUsedPortalIndexes.Add(alreadyUsedPortalIndex);
+            alreadyUsedPortalIndexes.Add(portalIndex);
             return;
         }
         Debug.LogWarning("Cannot find available portal for mob " + mob + "!");

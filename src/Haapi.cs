@@ -151,19 +151,19 @@ public class Haapi : MonoBehaviour
 
 	#region singleton
 
-	private static Haapi s_intance;
+	private static Haapi s_instance;
 
 	private static Haapi instance
 	{
 		get
 		{
-			if (s_intance == null)
+			if (s_instance == null)
 			{
-				s_intance = new GameObject().AddComponent<Haapi>();
-				s_intance.gameObject.name = "Haapi";
-				DontDestroyOnLoad(s_intance.gameObject);
+				s_instance = new GameObject().AddComponent<Haapi>();
+				s_instance.gameObject.name = "Haapi";
+				DontDestroyOnLoad(s_instance.gameObject);
 			}
-			return s_intance;
+			return s_instance;
 		}
 	}
 
@@ -205,9 +205,9 @@ public class Haapi : MonoBehaviour
 
 	private void OnApplicationQuit()
 	{
-		if (s_intance != null)
+		if (s_instance != null)
 		{
-			s_intance.Serialize(false);
+			s_instance.Serialize(false);
 		}
 		Save.OnApplicationQuit();
 	}
@@ -250,9 +250,9 @@ public class Haapi : MonoBehaviour
 
 	public static void LazySerialize()
 	{
-		if (s_intance != null)
+		if (s_instance != null)
 		{
-			s_intance.Serialize(true);
+			s_instance.Serialize(true);
 		}
 		Save.LazySerialize();
 	}
@@ -781,8 +781,8 @@ public class Haapi : MonoBehaviour
 
 	private static string GenerateGameUid()
 	{
-		// Reuses the value 10 as the uid length: the first 10 hex characters of a new GUID.
-		return Guid.NewGuid().ToString().Replace("-", String.Empty).Substring(0, SECONDS_BETWEEN_ATTEMPTS);
+		// The first 10 hex characters of a new GUID.
+		return Guid.NewGuid().ToString().Replace("-", String.Empty).Substring(0, 10);
 	}
 
 	#endregion

@@ -33,19 +33,19 @@ public class HomingFire : Fire
 
 	protected override void InternalUpdate()
 	{
-		float num = base.transform.localRotation.eulerAngles.z;
+		float angle = base.transform.localRotation.eulerAngles.z;
 		float magnitude = (base.transform.position - Player.instance.transform.position).magnitude;
 		// Steering weight: 1 at the player, 0 at radarSize or beyond; at 25 units with radarSize
 		// 50 it turns at half of lerpRotation degrees per second.
 		float t = Mathf.Clamp01((this.radarSize - magnitude) / this.radarSize);
-		Vector3 normalized = (Player.instance.transform.position - base.transform.position).normalized;
-		float num2 = Mathf.Atan2(normalized.y, normalized.x) * Mathf.Rad2Deg;
-		num = Mathf.MoveTowardsAngle(num, num2, Time.deltaTime * this.lerpRotation * t);
+		Vector3 toPlayer = (Player.instance.transform.position - base.transform.position).normalized;
+		float targetAngle = Mathf.Atan2(toPlayer.y, toPlayer.x) * Mathf.Rad2Deg;
+		angle = Mathf.MoveTowardsAngle(angle, targetAngle, Time.deltaTime * this.lerpRotation * t);
 		// Speed is reapplied each frame along the new heading, so currentVelocity alone sets the
 		// magnitude.
-		this.r2D.velocity = new Vector2(Mathf.Cos(num * Mathf.Deg2Rad), Mathf.Sin(num * Mathf.Deg2Rad)) * this.currentVelocity;
-		Vector2 normalized2 = this.r2D.velocity.normalized;
-		base.transform.localRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(normalized2.y, normalized2.x) * Mathf.Rad2Deg);
+		this.r2D.velocity = new Vector2(Mathf.Cos(angle * Mathf.Deg2Rad), Mathf.Sin(angle * Mathf.Deg2Rad)) * this.currentVelocity;
+		Vector2 direction = this.r2D.velocity.normalized;
+		base.transform.localRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg);
 		if (this.fire != null)
 		{
 			// Keeps the looping engine sound positioned on the moving missile.

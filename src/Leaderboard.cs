@@ -212,6 +212,6 @@ public class Leaderboards {
 	/// </summary>
 	public static string GetByName(string name) {
 		// Walks the yielded sequence on every call, so a lookup costs up to 82 comparisons.
-		return list.First(achievment => achievment.name.Equals(name)).androidId;
+		return list.First(leaderboard => leaderboard.name.Equals(name)).androidId;
 	}
 }

@@ -13,9 +13,9 @@ public class ParableFire : Fire
 
 	protected override void InternalUpdate()
 	{
-		Vector2 normalized = this.r2D.velocity.normalized;
-		base.transform.localRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(normalized.y, normalized.x) * Mathf.Rad2Deg);
-		this.r2D.velocity = normalized * this.currentVelocity;
+		Vector2 direction = this.r2D.velocity.normalized;
+		base.transform.localRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg);
+		this.r2D.velocity = direction * this.currentVelocity;
 	}
 
 	public override void ApplyShockwave(Vector2 force)

@@ -163,20 +163,20 @@ public class Player : MonoBehaviour
 			ApplyShockwave(fire);
 		}
 		Camera2D.instance.Shake(0.5f, 5f);
-		FMODUtils.Play(Sounds.ktPowerShockwave, looping: false, base.transform);
+		FMODUtils.Play(Sounds.ktPowerShockwave, update3DAttributes: false, base.transform);
 		powerRunning = false;
 	}
 
 	private IEnumerator DoNinja()
 	{
 		float currentSpeed = r2D.velocity.magnitude;
-		Color aux = new Color(0.03f, 0.03f, 0.03f, 1f);
+		Color darkColor = new Color(0.03f, 0.03f, 0.03f, 1f);
 		foreach (SpriteRenderer render in Level.instance.sprites)
 		{
-			render.material.SetColor("_Color", aux);
+			render.material.SetColor("_Color", darkColor);
 		}
 		Ninja.instance.Burst();
-		FMODUtils.Play(Sounds.ktPowerNinja, looping: true, base.transform);
+		FMODUtils.Play(Sounds.ktPowerNinja, update3DAttributes: true, base.transform);
 		SoundManager.instance.SetPowerNinjaMix(true);
 		allowLastPunch = false;
 		interactivity = false;
@@ -189,7 +189,7 @@ public class Player : MonoBehaviour
 		yield return new WaitForSeconds(0.005f);
 		Camera2D.instance.sizeSmoothTime = currentSizeSmoothTime;
 		Camera2D.instance.UpdateOverride(true, 0.2f);
-		FMODUtils.Play(Sounds.ktPowerNinjaLines, looping: false, base.transform);
+		FMODUtils.Play(Sounds.ktPowerNinjaLines, update3DAttributes: false, base.transform);
 		yield return new WaitForSeconds(0.02f);
 		Mob[] mobs = (from mob in GameState.instance.currentMobs
 			where mob.visible
@@ -215,7 +215,7 @@ public class Player : MonoBehaviour
 		{
 			container.transform.position = extraPosition;
 			yield return new WaitForSeconds(0.004f);
-			FMODUtils.Play(Sounds.ktPowerNinjaUp, looping: false, base.transform);
+			FMODUtils.Play(Sounds.ktPowerNinjaUp, update3DAttributes: false, base.transform);
 		}
 		foreach (Mob mob in mobs)
 		{
@@ -224,7 +224,7 @@ public class Player : MonoBehaviour
 			deltas.Add(((mob.transform.position - container.transform.position).normalized * 200f).To2D());
 			container.transform.position = mob.transform.position;
 			yield return new WaitForSeconds(0.004f);
-			FMODUtils.Play(Sounds.ktPowerNinjaUp, looping: false, base.transform);
+			FMODUtils.Play(Sounds.ktPowerNinjaUp, update3DAttributes: false, base.transform);
 		}
 		container.transform.localPosition = currentContainerPosition;
 		col2D.enabled = true;
@@ -233,7 +233,7 @@ public class Player : MonoBehaviour
 		container.transform.localScale = Vector3.one;
 		yield return new WaitForSeconds(0.05f);
 		SoundManager.instance.SetPowerNinjaMix(false);
-		FMODUtils.Play(Sounds.ktPowerNinjaEnd, looping: false, base.transform);
+		FMODUtils.Play(Sounds.ktPowerNinjaEnd, update3DAttributes: false, base.transform);
 		for (int i = 0; i < mobs.Length; i++)
 		{
 			if (mobs[i] != null)
@@ -303,7 +303,7 @@ public class Player : MonoBehaviour
 
 	private IEnumerator Paintball()
 	{
-		FMODUtils.Play(Sounds.ktPowerPaintball, looping: false, base.transform);
+		FMODUtils.Play(Sounds.ktPowerPaintball, update3DAttributes: false, base.transform);
 		SoundManager.instance.SetPowerPaintballMix(true);
 		FlipperStart.instance.Burst();
 		powerInvincible = true;
@@ -353,7 +353,7 @@ public class Player : MonoBehaviour
 	{
 		powerInvincible = true;
 		SoundManager.instance.SetPowerLoveMix(true);
-		lovePower = FMODUtils.Play(Sounds.qtPowerLoveIn, looping: true, base.transform);
+		lovePower = FMODUtils.Play(Sounds.qtPowerLoveIn, update3DAttributes: true, base.transform);
 		UnityEngine.Object loveParticle = Resources.Load("Particles/love");
 		float timer = 0f;
 		while (timer < 10f)
@@ -382,7 +382,7 @@ public class Player : MonoBehaviour
 		}
 		ScreenFlash.instance.Flash();
 		lovePower.stop(STOP_MODE.ALLOWFADEOUT);
-		FMODUtils.Play(Sounds.qtPowerLoveOut, looping: false, base.transform);
+		FMODUtils.Play(Sounds.qtPowerLoveOut, update3DAttributes: false, base.transform);
 		SoundManager.instance.SetPowerLoveMix(false);
 		IList<Mob> currentMobs2 = GameState.instance.currentMobs;
 		foreach (Mob mob in currentMobs2)
@@ -416,16 +416,16 @@ public class Player : MonoBehaviour
 		switch (id)
 		{
 		case 0:
-			FMODUtils.Play(Sounds.ktDeath, looping: true, base.transform);
+			FMODUtils.Play(Sounds.ktDeath, update3DAttributes: true, base.transform);
 			break;
 		case 1:
-			FMODUtils.Play(Sounds.htDeath, looping: true, base.transform);
+			FMODUtils.Play(Sounds.htDeath, update3DAttributes: true, base.transform);
 			break;
 		case 2:
-			FMODUtils.Play(Sounds.dtDeath, looping: true, base.transform);
+			FMODUtils.Play(Sounds.dtDeath, update3DAttributes: true, base.transform);
 			break;
 		case 3:
-			FMODUtils.Play(Sounds.qtDeath, looping: true, base.transform);
+			FMODUtils.Play(Sounds.qtDeath, update3DAttributes: true, base.transform);
 			break;
 		}
 		PowerReady.instance.Stop();
@@ -434,10 +434,10 @@ public class Player : MonoBehaviour
 
 	private IEnumerator SlowMotion()
 	{
-		Color aux = new Color(0.03f, 0.03f, 0.03f, 1f);
+		Color darkColor = new Color(0.03f, 0.03f, 0.03f, 1f);
 		foreach (SpriteRenderer render in Level.instance.sprites)
 		{
-			render.material.SetColor("_Color", aux);
+			render.material.SetColor("_Color", darkColor);
 		}
 		yield return new WaitForSeconds(0.05f);
 		KingTongueMain.timeScale = 0f;
@@ -528,16 +528,16 @@ public class Player : MonoBehaviour
 		switch (id)
 		{
 		case 0:
-			FMODUtils.Play(Sounds.ktLastPunch, looping: true);
+			FMODUtils.Play(Sounds.ktLastPunch, update3DAttributes: true);
 			break;
 		case 1:
-			FMODUtils.Play(Sounds.htLastPunch, looping: true);
+			FMODUtils.Play(Sounds.htLastPunch, update3DAttributes: true);
 			break;
 		case 2:
-			FMODUtils.Play(Sounds.dtLastPunch, looping: true);
+			FMODUtils.Play(Sounds.dtLastPunch, update3DAttributes: true);
 			break;
 		case 3:
-			FMODUtils.Play(Sounds.qtLastPunch, looping: true);
+			FMODUtils.Play(Sounds.qtLastPunch, update3DAttributes: true);
 			break;
 		}
 		SoundManager.instance.SetLastPunchMix(true);
@@ -773,7 +773,7 @@ public class Player : MonoBehaviour
 		shoot.Grap(point);
 		animator.SetTrigger("Shoot");
 		punching = false;
-		FMODUtils.Play(Sounds.ktTongue, looping: true, base.transform);
+		FMODUtils.Play(Sounds.ktTongue, update3DAttributes: true, base.transform);
 	}
 
 	public void StartPunch()
@@ -813,7 +813,7 @@ public class Player : MonoBehaviour
 			{
 				Camera2D.instance.Shake(value * hitWallShakeDuration, value * hitWallShakeIntensity, hitWallShakeSmooth);
 			}
-			FMODUtils.Play(Sounds.ktHitWall, looping: false, "velocity", Mathf.Clamp01(value), base.transform);
+			FMODUtils.Play(Sounds.ktHitWall, update3DAttributes: false, "velocity", Mathf.Clamp01(value), base.transform);
 			if (value > 0.5f)
 			{
 				HitWall.instance.Burst();
@@ -856,7 +856,7 @@ public class Player : MonoBehaviour
 	{
 		if (!ball)
 		{
-			FMODUtils.Play(Sounds.ktTransform, looping: true, base.transform);
+			FMODUtils.Play(Sounds.ktTransform, update3DAttributes: true, base.transform);
 			ball = true;
 		}
 	}
@@ -868,7 +868,7 @@ public class Player : MonoBehaviour
 
 	public void FootStep()
 	{
-		FMODUtils.Play(Sounds.ktHitWall, looping: false, base.transform);
+		FMODUtils.Play(Sounds.ktHitWall, update3DAttributes: false, base.transform);
 	}
 
 	public void Reset()

@@ -17,8 +17,8 @@ public class Save
 	private const int MEDAL_COUNT_PER_LEVEL = 3;
 	private const int MEDAL_COUNT_PER_WORLD = 30;
 	private const int ICLOUD_SYNC_INTERVAL = 300; // 5min between two syncs
-	private const int ACHIEVEMENT_TIMEOUT = 10; // 10s timeout for an anchievement unlock report
-	private static Save s_intance;
+	private const int ACHIEVEMENT_TIMEOUT = 10; // 10s timeout for an achievement unlock report
+	private static Save s_instance;
 	private Data data;
 	private FMOD.Studio.VCA sfxVca;
 	private FMOD.Studio.VCA musicVca;
@@ -126,7 +126,7 @@ public class Save
 		{
 			// The first access builds the instance, which reads every stored key and starts
 			// platform sign-in and cloud setup, so the first call has side effects.
-			return s_intance ?? (s_intance = new Save());
+			return s_instance ?? (s_instance = new Save());
 		}
 	}
 
@@ -229,9 +229,9 @@ public class Save
 
 	public static void Init()
 	{
-		if (Save.s_intance == null)
+		if (Save.s_instance == null)
 		{
-			Save.s_intance = new Save();
+			Save.s_instance = new Save();
 		}
 	}
 
@@ -422,8 +422,8 @@ public class Save
 		// medals as they are.
 		bool highScore = !previouslyCompleted;
 		bool bestTime = !previouslyCompleted;
-		bool force = scoreMedal;
-		bool force2 = timeMedal;
+		bool newScoreMedal = scoreMedal;
+		bool newTimeMedal = timeMedal;
 		LevelData level;
 		if (!previouslyCompleted)
 		{
@@ -452,8 +452,8 @@ public class Save
 			// A lower time is better, so bestTime is replaced only when the new time is strictly
 			// smaller.
 			bestTime = (level.bestTime > time);
-			force = (scoreMedal && !level.hasScoreMedal);
-			force2 = (timeMedal && !level.hasTimeMedal);
+			newScoreMedal = (scoreMedal && !level.hasScoreMedal);
+			newTimeMedal = (timeMedal && !level.hasTimeMedal);
 		}
 		if (highScore)
 		{
@@ -465,20 +465,20 @@ public class Save
 			level.bestTime = time;
 			AddLevelToSubmitTime(levelId);
 		}
-		if (force)
+		if (newScoreMedal)
 		{
 			level.hasScoreMedal = true;
 		}
-		if (force2)
+		if (newTimeMedal)
 		{
 			level.hasTimeMedal = true;
 		}
-		if (!previouslyCompleted || force || force2)
+		if (!previouslyCompleted || newScoreMedal || newTimeMedal)
 		{
-			int world2 = GetWorldFor(levelId);
-			if (GetMedalCountForWorld(world2) == MEDAL_COUNT_PER_WORLD)
+			int world = GetWorldFor(levelId);
+			if (GetMedalCountForWorld(world) == MEDAL_COUNT_PER_WORLD)
 			{
-				AddAchievment("completeMedalsWorld" + world2);
+				AddAchievment("completeMedalsWorld" + world);
 			}
 			if (GetMedalCount() >= 90)
 			{
@@ -490,7 +490,7 @@ public class Save
 			}
 		}
 		// Nothing is written or synced when the run beat no record and earned no new medal.
-		if (highScore || bestTime || force || force2)
+		if (highScore || bestTime || newScoreMedal || newTimeMedal)
 		{
 			this.SaveData();
 		}
@@ -896,13 +896,13 @@ public class Save
 		else if (levelsToSubmitTime.Count > 0)
 		{
 			state = State.SubmittingTime;
-			int level2 = levelsToSubmitTime.First();
-			string leaderboard2 = "time." + level2;
+			int level = levelsToSubmitTime.First();
+			string leaderboard = "time." + level;
 			if (Application.platform == RuntimePlatform.Android)
 			{
-				leaderboard2 = Leaderboards.GetByName(leaderboard2);
+				leaderboard = Leaderboards.GetByName(leaderboard);
 			}
-			Social.ReportScore((long) ((level2 != INFINITE_LEVEL_ID) ? GetLevel(level2).bestTime : GetInfiniteHighestWave()), leaderboard2, new Action<bool>(this.OnSubmittedTime));
+			Social.ReportScore((long) ((level != INFINITE_LEVEL_ID) ? GetLevel(level).bestTime : GetInfiniteHighestWave()), leaderboard, new Action<bool>(this.OnSubmittedTime));
 		}
 		else if (achievmentsToSubmit.Count > 0)
 		{
@@ -1105,17 +1105,17 @@ public class Save
 
 	public static void OnApplicationQuit()
 	{
-		if (s_intance != null)
+		if (s_instance != null)
 		{
-			s_intance.Serialize(false);
+			s_instance.Serialize(false);
 		}
 	}
 
 	public static void LazySerialize()
 	{
-		if (s_intance != null)
+		if (s_instance != null)
 		{
-			s_intance.Serialize(true);
+			s_instance.Serialize(true);
 		}
 	}
 
@@ -1203,15 +1203,15 @@ public class Save
 					availablePlayers.Add(player);
 				}
 			}
-			foreach (var level0 in data.levels)
+			foreach (var otherLevel in data.levels)
 			{
-				LevelData level = GetLevel(level0.id);
+				LevelData level = GetLevel(otherLevel.id);
 				if (level == null)
 				{
 					ret = true;
-					levels.Add(level0);
+					levels.Add(otherLevel);
 				}
-				else if (level.MergeWith(level0))
+				else if (level.MergeWith(otherLevel))
 				{
 					ret = true;
 				}

@@ -289,7 +289,7 @@ public class Shoot : MonoBehaviour
                 while (middlePoints.Any())
                 {
                     var secondLastPoint = (middlePoints.Count > 1 ? middlePoints[middlePoints.Count - 2] : transform.position).To2D();
-                    bool remo4ve = false;
+                    bool remove = false;
                     // A bend is dropped only when the end sees the point beyond it and its
                     // projection onto that segment also sees the bend, so a still-needed corner is
                     // kept.
@@ -297,9 +297,9 @@ public class Shoot : MonoBehaviour
                     {
                         var currentLastPoint = middlePoints.Last().To2D();
                         var projectedSource = ProjectPointOnLine(sourcePosition, secondLastPoint, currentLastPoint);
-                        remo4ve = !LineIntersect(projectedSource, currentLastPoint);
+                        remove = !LineIntersect(projectedSource, currentLastPoint);
                     }
-                    if (remo4ve)
+                    if (remove)
                     {
                         middlePoints.RemoveAt(middlePoints.Count - 1);
                     }
@@ -324,14 +324,14 @@ public class Shoot : MonoBehaviour
                     while (middlePoints.Any())
                     {
                         var secondPoint = (middlePoints.Count > 1 ? middlePoints[1] : source.transform.position).To2D();
-                        bool remo4ve = false;
+                        bool remove = false;
                         if (!LineIntersect(position, secondPoint))
                         {
                             firstPoint = middlePoints.First().To2D();
                             var projectedPosition = ProjectPointOnLine(position, secondPoint, firstPoint);
-                            remo4ve = !LineIntersect(projectedPosition, firstPoint);
+                            remove = !LineIntersect(projectedPosition, firstPoint);
                         }
-                        if (remo4ve)
+                        if (remove)
                         {
                             middlePoints.RemoveAt(0);
                         }
