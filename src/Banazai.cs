@@ -190,8 +190,7 @@ public class Banazai : FlyingMob
 		}
 		else
 		{
-			bool flag = hit == Player.instance.transform;
-			if (flag)
+			if (hit == Player.instance.transform)
 			{
 				GameState.instance.GameOver(this.GetBananaType());
 				this.Explode(Mob.DestroyedBy.SELF_KILLED_ON_KT, this.r2D.velocity);

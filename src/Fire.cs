@@ -39,7 +39,7 @@ public abstract class Fire : Element
 
 	public void OverrideOwner(int owner)
 	{
-		this.overrideOwner = new int?(owner);
+		this.overrideOwner = owner;
 	}
 
 	protected override void Awake()
@@ -121,7 +121,7 @@ public abstract class Fire : Element
 		this.animator.SetTrigger("Boom");
 		this.r2D.velocity = Vector2.zero;
 		this.r2D.isKinematic = true;
-		Camera2D.instance.Shake(this.explosionShakeDuration, this.explosionShakeIntensity, this.explosionShakeSmooth, new Vector3?(base.transform.position));
+		Camera2D.instance.Shake(this.explosionShakeDuration, this.explosionShakeIntensity, this.explosionShakeSmooth, base.transform.position);
 		ParticleSystem particles = base.GetComponentInChildren<ParticleSystem>();
 		if (particles != null)
 		{

@@ -24,7 +24,7 @@ public class Grenade : Fire
 		base.Start();
 		// With no initial velocity it just gets a random spin; otherwise the saved velocity is
 		// kept but capped at startSpeed.
-		if (global::VectorExtensions.EqualTo(velocity, Vector2.zero))
+		if (velocity.EqualTo(Vector2.zero))
 		{
 			this.r2D.AddTorque(UnityEngine.Random.Range(-20f, 20f), ForceMode2D.Impulse);
 		}

@@ -152,13 +152,11 @@ public class Player : MonoBehaviour
 	private void DoShockwave()
 	{
 		Shockwave.instance.Burst();
-		IList<Mob> currentMobs = GameState.instance.currentMobs;
-		IList<Fire> currentFires = GameState.instance.currentFires;
-		foreach (Mob mob in currentMobs)
+		foreach (Mob mob in GameState.instance.currentMobs)
 		{
 			ApplyShockwave(mob);
 		}
-		foreach (Fire fire in currentFires)
+		foreach (Fire fire in GameState.instance.currentFires)
 		{
 			ApplyShockwave(fire);
 		}
@@ -295,7 +293,7 @@ public class Player : MonoBehaviour
 		Vector2 position;
 		do
 		{
-			position = new Vector2(cam.transform.position.x + UnityEngine.Random.Range(0f - halfWidth, halfWidth), cam.transform.position.y + UnityEngine.Random.Range(0f - halfHeight, halfHeight));
+			position = new Vector2(cam.transform.position.x + UnityEngine.Random.Range(-halfWidth, halfWidth), cam.transform.position.y + UnityEngine.Random.Range(-halfHeight, halfHeight));
 		}
 		while (awayFrom.HasValue && Vector2.Distance(position, awayFrom.Value) < minDistance);
 		return position;
@@ -317,8 +315,7 @@ public class Player : MonoBehaviour
 				Flipper.instance.Stop();
 				FlipperWarn.instance.Burst();
 			}
-			IList<Mob> currentMobs = GameState.instance.currentMobs;
-			foreach (Mob mob in currentMobs)
+			foreach (Mob mob in GameState.instance.currentMobs)
 			{
 				Vector2 distance = (mob.transform.position - base.transform.position).To2D();
 				// Mobs within 70 units are pushed away from the player; the force falls from 1000
@@ -358,8 +355,7 @@ public class Player : MonoBehaviour
 		float timer = 0f;
 		while (timer < 10f)
 		{
-			IList<Mob> currentMobs = GameState.instance.currentMobs;
-			foreach (Mob mob in currentMobs)
+			foreach (Mob mob in GameState.instance.currentMobs)
 			{
 				// Freeze is attempted only on fully appeared, unfrozen mobs, so mobs spawning
 				// during the ten seconds are caught once they finish appearing; the particle is
@@ -384,8 +380,7 @@ public class Player : MonoBehaviour
 		lovePower.stop(STOP_MODE.ALLOWFADEOUT);
 		FMODUtils.Play(Sounds.qtPowerLoveOut, update3DAttributes: false, base.transform);
 		SoundManager.instance.SetPowerLoveMix(false);
-		IList<Mob> currentMobs2 = GameState.instance.currentMobs;
-		foreach (Mob mob in currentMobs2)
+		foreach (Mob mob in GameState.instance.currentMobs)
 		{
 			// Only frozen mobs are released, since some mobs may never have been frozen.
 			if (mob.apparitionCompleted && mob.isFreezed)
@@ -746,11 +741,11 @@ public class Player : MonoBehaviour
 		// down.
 		if (currentCos < 0f && targetCos > 0f)
 		{
-			currentRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(Mathf.Sin(currentAngle * Mathf.Deg2Rad), 0f - currentCos) * Mathf.Rad2Deg);
+			currentRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(Mathf.Sin(currentAngle * Mathf.Deg2Rad), -currentCos) * Mathf.Rad2Deg);
 		}
 		else if (currentCos > 0f && targetCos < 0f)
 		{
-			currentRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(Mathf.Sin(currentAngle * Mathf.Deg2Rad), 0f - currentCos) * Mathf.Rad2Deg);
+			currentRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(Mathf.Sin(currentAngle * Mathf.Deg2Rad), -currentCos) * Mathf.Rad2Deg);
 		}
 		currentRotation = Quaternion.Slerp(currentRotation, targetRotation, Time.deltaTime * 10f);
 		UpdateRotation();

@@ -103,11 +103,11 @@ public class Save
 		this.iCloudLastSync = Time.realtimeSinceStartup;
 		if (Application.platform == RuntimePlatform.IPhonePlayer)
 		{
-			GameCenterManager.OnAchievementsProgress += new Action<GK_AchievementProgressResult>(this.OnAchievementsProgress);
-			GameCenterManager.OnAuthFinished += new System.Action<ISN_Result>(this.OnAuthFinished);
+			GameCenterManager.OnAchievementsProgress += this.OnAchievementsProgress;
+			GameCenterManager.OnAuthFinished += this.OnAuthFinished;
 			GameCenterManager.Init();
-			iCloudManager.OnCloundInitAction += new Action<ISN_Result>(this.OnCloundInitAction);
-			iCloudManager.OnCloudDataReceivedAction += new Action<iCloudData>(this.OnCloudDataReceivedAction);
+			iCloudManager.OnCloundInitAction += this.OnCloundInitAction;
+			iCloudManager.OnCloudDataReceivedAction += this.OnCloudDataReceivedAction;
 			iCloudManager.Instance.init();
 		}
 		else if (Application.platform == RuntimePlatform.Android)
@@ -116,7 +116,7 @@ public class Save
 			    .EnableSavedGames()
 			    .Build());
 			GooglePlayGames.PlayGamesPlatform.Activate();
-			Social.localUser.Authenticate(new System.Action<bool>(this.OnAuthFinished));
+			Social.localUser.Authenticate(this.OnAuthFinished);
 		}
 	}
 
@@ -891,7 +891,7 @@ public class Save
 			}
 			// The value is read when it is sent, not when it was queued, so the latest record is
 			// what gets reported.
-			Social.ReportScore((long) ((level != INFINITE_LEVEL_ID) ? GetLevel(level).highScore : GetInfiniteHighscore()), leaderboard, new Action<bool>(this.OnSubmittedScore));
+			Social.ReportScore((level != INFINITE_LEVEL_ID) ? GetLevel(level).highScore : GetInfiniteHighscore(), leaderboard, this.OnSubmittedScore);
 		}
 		else if (levelsToSubmitTime.Count > 0)
 		{
@@ -902,7 +902,7 @@ public class Save
 			{
 				leaderboard = Leaderboards.GetByName(leaderboard);
 			}
-			Social.ReportScore((long) ((level != INFINITE_LEVEL_ID) ? GetLevel(level).bestTime : GetInfiniteHighestWave()), leaderboard, new Action<bool>(this.OnSubmittedTime));
+			Social.ReportScore((level != INFINITE_LEVEL_ID) ? GetLevel(level).bestTime : GetInfiniteHighestWave(), leaderboard, this.OnSubmittedTime);
 		}
 		else if (achievmentsToSubmit.Count > 0)
 		{
