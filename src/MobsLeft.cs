@@ -25,7 +25,7 @@ public class MobsLeft : Resetable
 
 	private void Update()
 	{
-		int nb = 0;
+		int unvisibleCount = 0;
 		var mobs = GameState.instance.currentMobs;
 		Player player = Player.instance;
 		Mob nearestUnvisible = null;
@@ -34,7 +34,7 @@ public class MobsLeft : Resetable
 		{
 			if (!mob.visible)
 			{
-				nb++;
+				unvisibleCount++;
 
 				float distMob = (player.transform.position - mob.transform.position).To2D().magnitude;
 				if (distMob < nearestUnvisibleDistance)
@@ -46,7 +46,7 @@ public class MobsLeft : Resetable
 		}
 
 		// everyone's gone!
-		if (nb > 0 && nb == mobs.Count)
+		if (unvisibleCount > 0 && unvisibleCount == mobs.Count)
 		{
 			timer += Time.deltaTime;
 			if (timer > TIMEOUT)

@@ -66,15 +66,15 @@ public class Player : MonoBehaviour
 
 	private bool ball;
 
-	private float currentDrag;
+	private float initialDrag;
 
-	private Vector3 currentContainerPosition;
+	private Vector3 initialContainerPosition;
 
-	private float currentTrailTime;
+	private float initialTrailTime;
 
-	private float currentAngularDrag;
+	private float initialAngularDrag;
 
-	private float currentMaxSpeed;
+	private float initialMaxSpeed;
 
 	private EventInstance lovePower;
 
@@ -224,7 +224,7 @@ public class Player : MonoBehaviour
 			yield return new WaitForSeconds(0.004f);
 			FMODUtils.Play(Sounds.ktPowerNinjaUp, update3DAttributes: false, base.transform);
 		}
-		container.transform.localPosition = currentContainerPosition;
+		container.transform.localPosition = initialContainerPosition;
 		col2D.enabled = true;
 		r2D.isKinematic = false;
 		r2D.velocity = currentDirection * maxSpeed;
@@ -249,8 +249,8 @@ public class Player : MonoBehaviour
 			GameState.instance.ExplodeFires();
 		}
 		Camera2D.instance.UpdateOverride(false);
-		maxSpeed = currentMaxSpeed;
-		r2D.drag = currentDrag;
+		maxSpeed = initialMaxSpeed;
+		r2D.drag = initialDrag;
 		// Restores the speed measured when the power began, keeping the current direction; this
 		// undoes the velocity set from the raised maxSpeed a few lines above.
 		r2D.velocity = r2D.velocity.normalized * currentSpeed;
@@ -662,11 +662,11 @@ public class Player : MonoBehaviour
 		// Reset can restore them.
 		initialRotation = spriteRenderer.localRotation;
 		currentRotation = initialRotation;
-		currentContainerPosition = container.transform.localPosition;
-		currentDrag = r2D.drag;
-		currentAngularDrag = r2D.angularDrag;
-		currentTrailTime = trailRenderer.time;
-		currentMaxSpeed = maxSpeed;
+		initialContainerPosition = container.transform.localPosition;
+		initialDrag = r2D.drag;
+		initialAngularDrag = r2D.angularDrag;
+		initialTrailTime = trailRenderer.time;
+		initialMaxSpeed = maxSpeed;
 		// The trail stays hidden until ApparitionComplete restores its stored length.
 		trailRenderer.time = 0f;
 		shoot = UnityEngine.Object.Instantiate(shootPrefab);
@@ -838,7 +838,7 @@ public class Player : MonoBehaviour
 
 	public void ApparitionComplete()
 	{
-		trailRenderer.time = currentTrailTime;
+		trailRenderer.time = initialTrailTime;
 		r2D.isKinematic = false;
 	}
 
@@ -880,7 +880,7 @@ public class Player : MonoBehaviour
 		container.localRotation = Quaternion.Euler(0f, 0f, 0f);
 		punching = false;
 		previousVelocity = Vector2.zero;
-		maxSpeed = currentMaxSpeed;
+		maxSpeed = initialMaxSpeed;
 		allowLastPunch = false;
 		powerRunning = false;
 		ball = false;
@@ -888,11 +888,11 @@ public class Player : MonoBehaviour
 		powerInvincible = false;
 		powerUsed = false;
 		r2D.isKinematic = true;
-		r2D.drag = currentDrag;
-		r2D.angularDrag = currentAngularDrag;
+		r2D.drag = initialDrag;
+		r2D.angularDrag = initialAngularDrag;
 		col2D.enabled = true;
 		container.transform.localScale = Vector3.one;
-		container.transform.localPosition = currentContainerPosition;
+		container.transform.localPosition = initialContainerPosition;
 		PhysicsMaterial2D sharedMaterial = col2D.sharedMaterial;
 		col2D.sharedMaterial = sharedMaterial;
 		Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Mob"), LayerMask.NameToLayer("Player"), ignore: false);
